@@ -1,0 +1,52 @@
+using Application.Dal.DataModel;
+using System.Linq;
+using System.Net.Http;
+using System.Web.Http;
+
+namespace BILLING.API.Modules.Accounts
+{
+    public class DashboardController : ApiController
+    {
+        private RENDARENEntities db = new RENDARENEntities();
+
+
+        // GET: GetTodaysReceiptsdata
+        [HttpGet]
+        [Route("api/Dashboard/GetTodaysReceiptsdata/{rdate}")]
+        public IHttpActionResult GetTodaysReceiptsdata(string rdate)
+        {
+            string recptdate = rdate;
+
+            var query = db.ReceiptCreditDetails
+                            .Where(c => c.ReceiptDate == recptdate)
+                            .Select(c => c.CreditAmount).Sum();
+
+            return Ok(query);
+        }
+
+        // GET: GetTodaysPaymentsdata
+        [HttpGet]
+        [Route("api/Dashboard/GetTodaysPaymentsdata/{pdate}")]
+        public IHttpActionResult GetTodaysPaymentsdata(string pdate)
+        {
+            string pymtdate = pdate;
+
+            var query = db.PaymentDebitDetails
+                            .Where(c => c.PaymentDate == pymtdate)
+                            .Select(c => c.DebitAmount).Sum();
+
+            return Ok(query);
+        }
+
+        // Get: Profit/Loss
+        public IHttpActionResult GetProfitLossdata()
+        {
+            var query = db.MinorGroupMasters
+                        .Where(c => c.MinorGroupCode == "1101-2-1")
+                        .Select(c => c).FirstOrDefault();
+
+            return Ok(query);
+        }
+    }
+
+}

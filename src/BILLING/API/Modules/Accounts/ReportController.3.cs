@@ -1,0 +1,380 @@
+using Application.Dal.DataModel;
+using BILLING.API.Modules.Reports.Models;
+using BILLING.API.Modules.Accounts.Models;
+using BILLING.API.Modules.Security.Services;
+using BILLING.API.Modules.Settings.Models;
+using BILLING.API.Modules.Settings.ViewModels;
+using secureHostingWebApi.Environment;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Web.Http;
+namespace BILLING.API.Modules.Accounts {
+    public class ReportController : ApiController {
+        private RENDARENEntities db;
+
+        #region Bank Cash Book
+        [HttpGet]
+        [Route("api/Report/getPrevRecandPayBankCashbook/{datee}")]
+        public async Task<IHttpActionResult> getPrevRecandPayBankCashbook(string datee) {
+            try {
+                string data = datee;
+                string[] dates = data.Split(',');
+
+                // The route segment may carry comma-separated values, but only the first is read
+                // here as the cut-off date. The en-IN culture reads it day first, so "05/04/2020"
+                // means 5 April 2020.
+                DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                // ReceiptDate is stored as text, so the date filter cannot run in the query. Every
+                // row for the account is loaded and each date is parsed in memory. One unparseable
+                // date throws and fails the whole request.
+                List<ReceiptDebitDetail> bankbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == "1001-1-002").ToList();
+                decimal? abb = 0;
+                decimal? obbanktotalrec = abb;
+                foreach (var item in bankbookreceiptt) {
+                    CashbookReceipt cbr = new CashbookReceipt();
+
+                    DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    // The comparison is strict, so entries dated on the cut-off day itself are
+                    // left out of the opening balance.
+                    if (Receiptdate < fdate) {
+                        // This is lifted decimal addition. A single null DebitAmount makes the
+                        // running total null, and it stays null for every later row. A null here
+                        // makes the final balance null.
+                        obbanktotalrec = obbanktotalrec + item.DebitAmount;
+                    }
+
+                }
+
+
+
+                #region BankRecPay
+                List<PaymentCreditDetail> bankbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == "1001-1-002").ToList();
+                abb = 0;
+                decimal? obbanktotalpay = abb;
+                decimal? cddd;
+                decimal? caaa;
+                foreach (var item in bankbookpayment) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    if (paymentdate < fdate) {
+                        caaa = obbanktotalpay;
+                        cddd = item.CreditAmount;
+                        decimal? calculatedVal;
+                        // This is the same null rule as the lifted +, written out: a null on
+                        // either side gives a null total.
+                        if (caaa.HasValue && cddd.HasValue) {
+                            calculatedVal = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
+                        } else {
+                            calculatedVal = default(decimal?);
+                        }
+                        obbanktotalpay = calculatedVal;
+                    }
+                #endregion
+
+                }
+                #region BankContraRec
+                // Contra details are keyed by the sub-head ID turned into a string, while receipts
+                // and payments use the sub-head code directly. If no sub-head has this code,
+                // FirstOrDefault returns the default value, and that default is what gets matched.
+                string subheadid = db.SubHeadMasters.Where(c => c.SubHeadCode == "1001-1-002").Select(c => c.ID).FirstOrDefault().ToString();
+                List<ContraEntryCreditDetail> contrapayment = db.ContraEntryCreditDetails.Where(c => c.CreditToAccountId == subheadid).ToList();
+
+                abb = 0;
+                decimal? obbanktotalcon = abb;
+                decimal? aaa;
+                decimal? bbb;
+                foreach (var item in contrapayment) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime? contradate = item.ContraEntryDate;
+                    // A null ContraEntryDate compares as false against fdate, so undated contra
+                    // rows are never counted.
+                    if (contradate < fdate) {
+                        aaa = obbanktotalcon;
+                        bbb = item.CreditAmount;
+                        decimal? calculatedVal;
+                        if (aaa.HasValue && bbb.HasValue) {
+                            calculatedVal = aaa.GetValueOrDefault() + bbb.GetValueOrDefault();
+                        } else {
+                            calculatedVal = default(decimal?);
+                        }
+                        obbanktotalcon = calculatedVal;
+                    }
+
+
+
+                }
+
+                #endregion
+
+                #region BankContrapayment
+                List<ContraEntryDebitDetail> contrarec = db.ContraEntryDebitDetails.Where(c => c.DebitByAccountId == subheadid).ToList();
+
+                abb = 0;
+                decimal? obbanktotalconrec = abb;
+
+                foreach (var item in contrarec) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime? contradate = item.ContraEntryDate;
+                    if (contradate < fdate) {
+                        // A null DebitAmount turns the running total null, the same as the receipt
+                        // sum.
+                        decimal? calculatedValcon = obbanktotalconrec + item.DebitAmount;
+                        obbanktotalconrec = calculatedValcon;
+                    }
+
+
+
+                }
+
+                #endregion
+                decimal? caqq;
+                decimal? cssb;
+                decimal? caww;
+                decimal? cee;
+
+                // Bank opening balance = receipts - payments - contra credits + contra debits. For
+                // example, 1000 - 300 - 200 + 50 = 550. If any of the four totals is null, the
+                // result is null.
+                cssb = obbanktotalrec;
+                caww = obbanktotalpay;
+                decimal? calculatedValasp;
+                if (cssb.HasValue && caww.HasValue) {
+                    calculatedValasp = cssb.GetValueOrDefault() - caww.GetValueOrDefault();
+                } else {
+                    calculatedValasp = default(decimal?);
+                }
+                cee = calculatedValasp;
+                caqq = obbanktotalcon;
+                decimal? calculatedValaspd;
+                if (cee.HasValue && caqq.HasValue) {
+                    calculatedValaspd = cee.GetValueOrDefault() - caqq.GetValueOrDefault();
+                } else {
+                    calculatedValaspd = default(decimal?);
+                }
+                caww = calculatedValaspd;
+                cssb = obbanktotalconrec;
+                decimal? calculatedValaspdder;
+                if (caww.HasValue && cssb.HasValue) {
+                    calculatedValaspdder = caww.GetValueOrDefault() + cssb.GetValueOrDefault();
+                } else {
+                    calculatedValaspdder = default(decimal?);
+                }
+                decimal? bankcalculatedValue = calculatedValaspdder;
+                // The bank total is wrapped in an anonymous object, so the JSON carries a
+                // bankcalculatedValue property. The cash endpoints return the bare number instead.
+                var calculatedValue = new { bankcalculatedValue };
+                return Ok(calculatedValue);
+
+            } catch (Exception e) {
+                throw e;
+            }
+
+        }
+        #endregion
+
+        #region Cash Book
+        [HttpGet]
+        [Route("api/Report/getPrevRecandPayCash/{datee}")]
+        public async Task<IHttpActionResult> getPrevRecandPayCash(string datee) {
+            try {
+                string data = datee;
+                string[] dates = data.Split(',');
+
+                DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                // The cash book uses the fixed account code, and payment debits count toward it as
+                // well as receipts.
+                List<ReceiptDebitDetail> cashbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == "1001-A-001").ToList();
+                decimal aaa = 0;
+                decimal? obcashtotalrec = aaa;
+                decimal? cddd;
+                decimal? caaa;
+                foreach (var item in cashbookreceiptt) {
+                    CashbookReceipt cbr = new CashbookReceipt();
+
+                    DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    if (Receiptdate < fdate) {
+                        obcashtotalrec = obcashtotalrec + item.DebitAmount;
+                    }
+
+                }
+
+                #region CashRecPay
+                List<PaymentCreditDetail> cashbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == "1001-A-001").ToList();
+                aaa = 0;
+                decimal? obcashtotalpay = aaa;
+                foreach (var item in cashbookpayment) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    if (paymentdate < fdate) {
+                        cddd = obcashtotalpay;
+                        caaa = item.CreditAmount;
+                        decimal? calculatedValas;
+                        if (cddd.HasValue && caaa.HasValue) {
+                            calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
+                        } else {
+                            calculatedValas = default(decimal?);
+                        }
+                        obcashtotalpay = calculatedValas;
+                    }
+
+
+
+                }
+
+                #endregion
+
+                #region CashRecPayDeb
+                // Payment debit rows to the cash account are added back, because they bring money
+                // into cash.
+                List<PaymentDebitDetail> cashbookpaymentdeb = db.PaymentDebitDetails.Where(c => c.DebitByAccountId == "1001-A-001").ToList();
+                aaa = 0;
+                decimal? obcashtotalpaydeb = aaa;
+                foreach (var item in cashbookpaymentdeb) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    if (paymentdate < fdate) {
+                        cddd = obcashtotalpaydeb;
+                        caaa = item.DebitAmount;
+                        decimal? calculatedValasp;
+                        if (cddd.HasValue && caaa.HasValue) {
+                            calculatedValasp = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
+                        } else {
+                            calculatedValasp = default(decimal?);
+                        }
+                        obcashtotalpaydeb = calculatedValasp;
+                    }
+
+
+
+                }
+
+                #endregion
+                decimal? caqq;
+                decimal? cssb;
+                decimal? caww;
+                decimal? cee;
+                // Cash opening balance = receipts - payment credits + payment debits. For example,
+                // 800 - 500 + 100 = 400. It is null if any total is null.
+                caww = obcashtotalrec;
+                caqq = obcashtotalpay;
+                decimal? calculatedVale;
+                if (caww.HasValue && caqq.HasValue) {
+                    calculatedVale = caww.GetValueOrDefault() - caqq.GetValueOrDefault();
+                } else {
+                    calculatedVale = default(decimal?);
+                }
+                cee = calculatedVale;
+                cssb = obcashtotalpaydeb;
+                decimal? calculatedValaspde;
+                if (cee.HasValue && cssb.HasValue) {
+                    calculatedValaspde = cee.GetValueOrDefault() + cssb.GetValueOrDefault();
+                } else {
+                    calculatedValaspde = default(decimal?);
+                }
+                decimal? calculatedValue = calculatedValaspde;
+                return Ok(calculatedValue);
+
+            } catch (Exception e) {
+                throw e;
+            }
+
+        }
+        #endregion
+
+        #region Cash Ledger
+
+        [HttpGet]
+        [Route("api/Report/getPrevRecandPayCashforledger/{datee}")]
+        public async Task<IHttpActionResult> getPrevRecandPayCashforledger(string datee) {
+            try {
+                string data = datee;
+                string[] dates = data.Split(',');
+
+                DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                // The second comma-separated value must be the sub-head ID. A path with no comma
+                // throws IndexOutOfRangeException, and a value that is not a number throws
+                // FormatException.
+                var subcode = Convert.ToInt32(dates[1]);
+                // Each lookup queries SubHeadMasters on its own. If the ID does not exist,
+                // subheadcode is null, so the filters below match only rows whose account ID is
+                // null.
+                var subheadcode = db.SubHeadMasters.Where(c => c.ID == subcode).Select(c => c.SubHeadCode).FirstOrDefault();
+                var ob = db.SubHeadMasters.Where(c => c.ID == subcode).Select(c => c.OpeningBalance).FirstOrDefault();
+
+                List<ReceiptDebitDetail> cashbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == subheadcode).ToList();
+                decimal aaa = 0;
+                decimal? obcashtotalrec = aaa;
+                decimal? cddd;
+                decimal? caaa;
+                foreach (var item in cashbookreceiptt) {
+                    CashbookReceipt cbr = new CashbookReceipt();
+
+                    DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    // Strictly earlier than the cut-off date, the same as the book reports.
+                    if (Receiptdate < fdate) {
+                        caaa = obcashtotalrec;
+                        cddd = item.DebitAmount;
+                        decimal? calculatedValass;
+                        if (caaa.HasValue && cddd.HasValue) {
+                            calculatedValass = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
+                        } else {
+                            calculatedValass = default(decimal?);
+                        }
+                        obcashtotalrec = calculatedValass;
+                    }
+
+                }
+
+                #region CashRecPay
+                List<PaymentCreditDetail> cashbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == subheadcode).ToList();
+                aaa = 0;
+                decimal? obcashtotalpay = aaa;
+                foreach (var item in cashbookpayment) {
+                    CashbookPayment cbr = new CashbookPayment();
+                    DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    if (paymentdate < fdate) {
+                        cddd = obcashtotalpay;
+                        caaa = item.CreditAmount;
+                        decimal? calculatedValas;
+                        if (cddd.HasValue && caaa.HasValue) {
+                            calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
+                        } else {
+                            calculatedValas = default(decimal?);
+                        }
+                        obcashtotalpay = calculatedValas;
+                    }
+
+
+
+                }
+
+                #endregion
+                // Ledger opening balance = receipts - payments. For example, 1200 - 700 = 500.
+                // Contra entries and payment debits play no part here, and a null total on either
+                // side gives null.
+                cddd = obcashtotalrec;
+                caaa = obcashtotalpay;
+                decimal? onevalue;
+                if (cddd.HasValue && caaa.HasValue) {
+                    onevalue = cddd.GetValueOrDefault() - caaa.GetValueOrDefault();
+                } else {
+                    onevalue = default(decimal?);
+                }
+                decimal? calculatedValue = onevalue;
+                return Ok(calculatedValue);
+
+            } catch (Exception e) {
+                throw e;
+            }
+
+        }
+
+        #endregion
+
+    }
+
+
+}
