@@ -9,7 +9,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Data.SqlClient;
 using Stripe;
 using Microsoft.WindowsAzure.Storage;
@@ -173,7 +172,7 @@ namespace Application.Api.Controllers
 
             try
             {
-                string sendSMSUri = "http://sms.example/api/sendhttp.php";
+                string sendSMSUri = System.Configuration.ConfigurationManager.AppSettings["SmsUrl"];
                 //Create HTTPWebrequest
                 HttpWebRequest httpWReq = (HttpWebRequest)WebRequest.Create(sendSMSUri);
                 //Prepare and Add URL Encoded data

@@ -21,7 +21,6 @@ using System.Web.Configuration;
 using System.Web.Http;
 using System.Web.Hosting;
 using System.Web.UI;
-using WebApiContrib.Formatting.Jsonp;
 using Microsoft.WindowsAzure.Storage.Blob;
 
 

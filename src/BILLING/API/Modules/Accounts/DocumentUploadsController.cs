@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using Newtonsoft.Json;
 
 namespace BILLING.API.Modules.Accounts
@@ -29,7 +28,7 @@ namespace BILLING.API.Modules.Accounts
         public IHttpActionResult PostVoucherDocument([FromUri(Name = "id")]string id)
         {
 
-            string url = "http://dms-api.example/api/DocUploads/PostVoucherDocumentFiles";
+            string url = System.Configuration.ConfigurationManager.AppSettings["DmsApiUrl"];
             object data = id;
             List<ReceiptDocument> list1 = new List<ReceiptDocument>();
             using (var client = new HttpClient())

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using Newtonsoft.Json;
 
 namespace BILLING.API.Modules.Accounts

@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 
 namespace BILLING.API.Modules.Accounts
 {

@@ -1,7 +1,6 @@
 using Application.Bal;
 using Application.Dal.DataModel;
 using BILLING.API.Modules.Accounts.Models;
-using BILLING.API.Modules.Inventory.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -13,7 +12,6 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using WebApiContrib.Formatting;
 
 namespace BILLING.API.Modules.Accounts
 {
@@ -276,6 +274,14 @@ namespace BILLING.API.Modules.Accounts
                 item.AssetsSubHead = await GetAssetSubHead(item.AssetsSubHead);
             }
             return Ok(tangibledata);
+        }
+
+        /// <summary>
+        /// The name of the sub head with this code, or null when there is none.
+        /// </summary>
+        private async Task<string> GetAssetSubHead(string subHeadCode)
+        {
+            return await db.SubHeadMasters.Where(c => c.SubHeadCode == subHeadCode).Select(c => c.SubHead).FirstOrDefaultAsync();
         }
     }
 }

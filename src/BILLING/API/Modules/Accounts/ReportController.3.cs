@@ -1,10 +1,5 @@
 using Application.Dal.DataModel;
-using BILLING.API.Modules.Reports.Models;
 using BILLING.API.Modules.Accounts.Models;
-using BILLING.API.Modules.Security.Services;
-using BILLING.API.Modules.Settings.Models;
-using BILLING.API.Modules.Settings.ViewModels;
-using secureHostingWebApi.Environment;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,8 +7,8 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
 namespace BILLING.API.Modules.Accounts {
-    public class ReportController : ApiController {
-        private RENDARENEntities db;
+    public partial class ReportController : ApiController {
+        private RENDARENEntities db = new RENDARENEntities();
 
         #region Bank Cash Book
         [HttpGet]

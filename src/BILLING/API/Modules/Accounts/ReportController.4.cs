@@ -2,8 +2,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using Application.Dal.DataModel;
-using Application.Bal.ViewModel;
-using Application.Bal.BusinessLayer;
 using Application.Helpers;
 using Stripe;
 using System.Data.Entity;

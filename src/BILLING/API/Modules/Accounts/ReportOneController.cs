@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using Application.Dal.DataModel;
-using Application.Bal.ViewModel;
-using Application.Bal.BusinessLayer;
 using Application.Helpers;
 using Stripe;
 using System.Data.Entity;

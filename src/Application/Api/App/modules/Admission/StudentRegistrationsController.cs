@@ -16,7 +16,7 @@ using System.Web.Hosting;
 using System.Net.Http.Headers;
 using System.Configuration;
 using System.IO;
-using Application.Bal.DTO;
+using Application.Api.App.shared.ImageCapturing;
 
 namespace Application.Api.App.modules.Admission
 {

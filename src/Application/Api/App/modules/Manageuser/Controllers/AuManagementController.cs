@@ -347,7 +347,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                     StudentId = userid.ToString(),
                     StudentName = aUManagement.FirstName
                 };
-                HttpClient httpClient = new HttpClient { BaseAddress = new Uri("http://dms.school.example/") };
+                HttpClient httpClient = new HttpClient { BaseAddress = new Uri(System.Configuration.ConfigurationManager.AppSettings["DmsUrl"]) };
 
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

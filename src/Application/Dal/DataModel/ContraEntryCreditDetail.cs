@@ -1,0 +1,27 @@
+namespace Application.Dal.DataModel
+{
+    using System;
+
+    public partial class ContraEntryCreditDetail
+    {
+        public int Id { get; set; }
+        public Nullable<int> ContraEntryNumber { get; set; }
+        public Nullable<System.DateTime> ContraEntryDate { get; set; }
+        public string CreditToAccountId { get; set; }
+        public Nullable<decimal> CreditAmount { get; set; }
+        public Nullable<decimal> CreditAccountCurrentBalance { get; set; }
+        public string RemittanceDate { get; set; }
+        public string VoucherType { get; set; }
+        public string Narration { get; set; }
+        public string name { get; set; }
+        public string adharnum { get; set; }
+        public string pannum { get; set; }
+        public string mobnum { get; set; }
+        public string email { get; set; }
+        public string areapin { get; set; }
+        public string address { get; set; }
+        public string modeofpayment { get; set; }
+        public string payingfor { get; set; }
+        public Nullable<int> BranchId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DMS.DAL.ViewModel
+{
+    public class RENDARENStudentDocuments
+    {
+        public byte[] Documents { get; set; }
+    }
+}
