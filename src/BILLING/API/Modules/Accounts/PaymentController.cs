@@ -458,7 +458,7 @@ namespace BILLING.API.Modules.Accounts
 
                 data.address = data1.address;
                 data.adharnum = data1.adharnum;
-                data.adharnum = data1.areapin;
+                data.areapin = data1.areapin;
                 data.ChequeNumber = data1.ChequeNumber;
                 data.CreditAmount = data1.DebitAmount;
                 data.DDNumber = data1.DDNumber;
@@ -477,7 +477,7 @@ namespace BILLING.API.Modules.Accounts
                 var data2 = db.PaymentDebitDetails.Where(c => c.PaymentNumber == data1.PaymentNumber).FirstOrDefault();
                 data2.address = data1.address;
                 data2.adharnum = data1.adharnum;
-                data2.adharnum = data1.areapin;
+                data2.areapin = data1.areapin;
                 data2.ChequeNumber = data1.ChequeNumber;
                 data2.DebitAmount = data1.DebitAmount;
                 data2.DDNumber = data1.DDNumber;
