@@ -12,8 +12,9 @@ static partial class TSql
     enum K { Word, Id, Str, Num, Par, Sym, Raw }
     readonly record struct T(K K, string S);
 
-    // EF6's identity insert: INSERT ... SELECT [Id] FROM [dbo].[X] WHERE @@ROWCOUNT > 0 AND [Id] = scope_identity()
-    [GeneratedRegex(@"^\s*(INSERT\s.*?)\s*;?\s*SELECT\s+(.*?)\s+FROM\s+\S+(?:\s+AS\s+\w+)?\s+WHERE\s+@@ROWCOUNT\s*>\s*0\s+AND\s+.*?=\s*scope_identity\(\)\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)]
+    // EF6's insert that reads back generated columns: INSERT ... SELECT [Id] FROM [dbo].[X] WHERE @@ROWCOUNT > 0
+    // AND [Id] = scope_identity(), or AND [Key] = @0 where the key is not the generated column.
+    [GeneratedRegex(@"^\s*(INSERT\s.*?)\s*;?\s*SELECT\s+(.*?)\s+FROM\s+\S+(?:\s+AS\s+\w+)?\s+WHERE\s+@@ROWCOUNT\s*>\s*0\s+AND\s+.*?\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)]
     private static partial Regex EfInsert();
     [GeneratedRegex(@"\b\w+\.(?=\[)")]
     private static partial Regex AliasPrefix();
