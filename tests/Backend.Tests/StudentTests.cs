@@ -131,9 +131,9 @@ public class StudentTests
         Assert.StartsWith(DateTime.Today.ToString("yyyy-MM-dd"), (string)receipt["ReceiptDate"]);
     }
 
-    private static async Task<(string Name, int Id)> FeeCategory(string grade)
+    private static async Task<(string Name, int Id)> FeeCategory(string grade, string name = null)
     {
-        var name = "Fee" + Backend.Unique();
+        name ??= "Fee" + Backend.Unique();
         var id = (int)(await Backend.Sql("""insert into "FeeCategoryMaster" ("CategoryName") values ($1) returning "CategoryId" """, name)).Single();
         await Backend.Sql("""insert into "FeeMaster" ("CategoryId", "Standed", "Amount") values ($1, $2, 5000)""", id, grade);
         return (name, id);
@@ -142,9 +142,10 @@ public class StudentTests
     [Fact]
     public async Task OfflineFeeReceiptStoresTheFeeAndSendsTheSms()
     {
+        await Accounts.Ready;
         var (grade, home, paying) = ("G" + Backend.Unique(), Phone(), Phone());
         var sid = await Register(grade, mobile: home);
-        var (category, categoryId) = await FeeCategory(grade);
+        var (category, categoryId) = await FeeCategory(grade, "Tuition Fee");
 
         var stored = await Read("api/Donation/PostSaveOfflineFeeReceipt/", new { StudentName = "Asha", SID = sid, Standard = grade, AmountPaid = "1500", Mobile = paying, FeeType = categoryId.ToString() });
 
@@ -154,8 +155,7 @@ public class StudentTests
         Assert.Equal($"{paying}|{message}", await Row("TblPaymentSM", "SID", sid, "MobileNumber", "Message"));
         var sms = File.ReadLines(Path.Combine(Backend.Root, "run", "services", "sms", "messages.jsonl")).Select(Backend.Json);
         Assert.Contains(sms, m => (string)m["mobiles"] == paying && (string)m["message"] == message && (string)m["route"] == "4");
-        // PostAddReceipt gets the category id, not its name: no fee type matches, so no accounting receipt.
-        Assert.Empty(await Backend.Sql("""select 1 from "ReceiptCreditDetail" where "Narration" like $1""", sid + ",%"));
+        Assert.Equal(new object[] { "1132-2-1:1500.00", "2201-1-1:1500.00" }, await Backend.Sql("""select "CreditToAccountId" || ':' || "CreditAmount" from "ReceiptCreditDetail" where "Narration" = $1 union all select "DebitByAccountId" || ':' || "DebitAmount" from "ReceiptDebitDetail" where "Narration" = $1""", $"{sid},Tuition Fee,{sid}"));
 
         Assert.Equal("1500", (string)(await Read($"api/Donation/GetdonationReceiptDetails/{id}"))["AmountPaid"]);
         Assert.Equal(paying, (string)(await Read($"api/Donation/GetfeeDetails/{id}"))["Mobile"]);

@@ -151,7 +151,7 @@ namespace Application.Api.Controllers
                 Standard = dt.Standard,
                 Mobile = dt.Mobile,
                 date = dt.date,
-                Feepaymentfor = data.FeeType
+                Feepaymentfor = dt.FeeType
             };
             PostAddReceipt(feedetails);
 
