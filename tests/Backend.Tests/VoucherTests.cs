@@ -28,7 +28,7 @@ public class VoucherTests
         PaymentDebitList = new[] { Line("Debit", number, Accounts.Transport, 250, date, "Payment", "PaymentNumber", "PaymentDate") },
     };
 
-    public static Task<List<object>> Rows(string table, string number, string column, string account, string amount, int n) =>
+    public static Task<List<object>> Rows(string table, string number, string account, string amount, int n) =>
         Backend.Sql($"select \"{account}\" || ':' || \"{amount}\" from \"{table}\" where \"{number}\" = $1 order by \"Id\"", n);
 
     public static Task<List<object>> Summary(int n, string type) =>
@@ -43,8 +43,8 @@ public class VoucherTests
         var (status, body) = await Backend.Post("api/Receipt/PostReceipt", Receipt(n));
 
         Assert.Equal((200, "1"), (status, body));
-        Assert.Equal(new object[] { "2201-1-1:300.00", "2201-1-5:200.00" }, await Rows("ReceiptCreditDetail", "ReceiptNumber", null, "CreditToAccountId", "CreditAmount", n));
-        Assert.Equal(new object[] { "1001-A-001:500.00" }, await Rows("ReceiptDebitDetail", "ReceiptNumber", null, "DebitByAccountId", "DebitAmount", n));
+        Assert.Equal(new object[] { "2201-1-1:300.00", "2201-1-5:200.00" }, await Rows("ReceiptCreditDetail", "ReceiptNumber", "CreditToAccountId", "CreditAmount", n));
+        Assert.Equal(new object[] { "1001-A-001:500.00" }, await Rows("ReceiptDebitDetail", "ReceiptNumber", "DebitByAccountId", "DebitAmount", n));
         Assert.Equal(new object[] { "Debit:1001-A-001:Cash:500.00", "Credit:2201-1-1:Tuition Fee:300.00", "Credit:2201-1-5:Textbooks:200.00" }, await Summary(n, "Receipt"));
         var read = Backend.Json((await Backend.Get($"api/Report/GetRecData/{n}")).Body);
         Assert.Equal("Tuition Fee", (string)read["CreditToAccountName"]);
@@ -58,15 +58,15 @@ public class VoucherTests
         var n = Backend.Unique();
 
         Assert.Equal("1", (await Backend.Post("api/Payment/PostPaymentData", Payment(n, "05-02-2025"))).Body);
-        Assert.Equal(new object[] { "1001-1-002:250.00" }, await Rows("PaymentCreditDetail", "PaymentNumber", null, "CreditToAccountId", "CreditAmount", n));
-        Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", null, "DebitByAccountId", "DebitAmount", n));
+        Assert.Equal(new object[] { "1001-1-002:250.00" }, await Rows("PaymentCreditDetail", "PaymentNumber", "CreditToAccountId", "CreditAmount", n));
+        Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", "DebitByAccountId", "DebitAmount", n));
         Assert.Equal(new object[] { "2024-2025" }, await Backend.Sql("select \"FinancialYear\" from \"PaymentDebitDetail\" where \"PaymentNumber\" = $1", n));
         Assert.Equal(2, (await Summary(n, "Payment")).Count);
 
         var old = Backend.Unique();
         Assert.Equal("0", (await Backend.Post("api/Payment/PostPaymentData", Payment(old, "31-03-2024"))).Body);
         Assert.Empty(await Summary(old, "Payment"));
-        Assert.Empty(await Rows("PaymentCreditDetail", "PaymentNumber", null, "CreditToAccountId", "CreditAmount", old));
+        Assert.Empty(await Rows("PaymentCreditDetail", "PaymentNumber", "CreditToAccountId", "CreditAmount", old));
     }
 
     [Fact]
@@ -82,9 +82,9 @@ public class VoucherTests
         Assert.Equal("0", (await Backend.Post("api/GetMethods/PostPaymentData", Payment(Backend.Unique(), "05-02-2025"))).Body);
 
         Assert.Equal(new object[] { "Credit:2201-1-1:Tuition Fee:300.00", "Credit:2201-1-5:Textbooks:200.00", "Debit:1001-A-001:Cash:500.00" }, await Summary(r, "Receipt"));
-        Assert.Equal(2, (await Rows("ReceiptCreditDetail", "ReceiptNumber", null, "CreditToAccountId", "CreditAmount", r)).Count);
+        Assert.Equal(2, (await Rows("ReceiptCreditDetail", "ReceiptNumber", "CreditToAccountId", "CreditAmount", r)).Count);
         Assert.Equal(new object[] { "Credit:1001-1-002:Bank:250.00", "Debit:2201-1-3:Transportation:250.00" }, await Summary(p, "Payment"));
-        Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", null, "DebitByAccountId", "DebitAmount", p));
+        Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", "DebitByAccountId", "DebitAmount", p));
     }
 
     [Fact]
@@ -100,12 +100,12 @@ public class VoucherTests
         };
 
         Assert.Equal(200, (await Backend.Post("api/JournalEntry/PostJournalEntryData/", Journal(n, Accounts.Cash))).Status);
-        Assert.Equal(new object[] { "2201-1-1:75.00" }, await Rows("JournalEntryCreditDetail", "JournalEntryNumber", null, "CreditToAccountId", "CreditAmount", n));
-        Assert.Equal(new object[] { "1001-A-001:75.00" }, await Rows("JournalEntryDebitDetail", "JournalEntryNumber", null, "DebitByAccountId", "DebitAmount", n));
+        Assert.Equal(new object[] { "2201-1-1:75.00" }, await Rows("JournalEntryCreditDetail", "JournalEntryNumber", "CreditToAccountId", "CreditAmount", n));
+        Assert.Equal(new object[] { "1001-A-001:75.00" }, await Rows("JournalEntryDebitDetail", "JournalEntryNumber", "DebitByAccountId", "DebitAmount", n));
 
         var refused = Backend.Unique();
         Assert.Equal((200, "\"null\""), await Backend.Post("api/JournalEntry/PostJournalEntryData/", Journal(refused, Accounts.Reserved)));
-        Assert.Empty(await Rows("JournalEntryCreditDetail", "JournalEntryNumber", null, "CreditToAccountId", "CreditAmount", refused));
+        Assert.Empty(await Rows("JournalEntryCreditDetail", "JournalEntryNumber", "CreditToAccountId", "CreditAmount", refused));
     }
 
     [Fact]
