@@ -58,26 +58,24 @@ public class ReportTests
     private static async Task<decimal?> Num(string path) => (decimal?)await Read(path);
 
     [Fact]
-    public async Task EditsChangeBothSidesEverySummaryRowAndAreLogged()
+    public async Task EditsChangeBothSidesEverySummaryRowOfTheirOwnVoucherTypeAndAreLogged()
     {
-        var (n, p) = (U(), U());
+        // Receipt and payment numbers are separate sequences: receipt N and payment N both exist.
+        var n = U();
         await Posted("api/Receipt/PostReceipt", Receipt(n));
-        await Posted("api/Payment/PostPaymentData", Payment(p));
+        await Posted("api/Payment/PostPaymentData", Payment(n));
 
         await Posted("api/Receipt/PutReceipt", new { ReceiptNumber = n, ReceiptDate = "07-06-2024", CreditAmount = 450, CredToAccountId = $"{Transport}", Ereason = "typo" }, "\"success\"");
-        await Posted("api/Payment/PutPayment", new { PaymentNumber = p, PaymentDate = "08-06-2024", DebitAmount = 90, CredToAccountId = $"{Cash}", areapin = "560001", adharnum = "A1", Ereason = "typo" }, "\"success\"");
+        await Posted("api/Payment/PutPayment", new { PaymentNumber = n, PaymentDate = "08-06-2024", DebitAmount = 90, CredToAccountId = $"{Cash}", areapin = "560001", adharnum = "A1", Ereason = "typo" }, "\"success\"");
 
         Assert.Contains("2201-1-3:Transportation:450.00:07-06-2024", await Row("ReceiptCreditDetail", "ReceiptNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "ReceiptDate"));
         Assert.Equal(new object[] { "1001-A-001:450.00:07-06-2024" }, await Row("ReceiptDebitDetail", "ReceiptNumber", n, "DebitByAccountId", "DebitAmount", "ReceiptDate"));
         var credit = "Credit:2201-1-3:Transportation:450.00:2024-06-07 00:00:00";
-        Assert.Equal(new object[] { "Debit:1001-A-001:Cash:450.00:2024-06-07 00:00:00", credit, credit }, await Summary(n));
-        Assert.Equal(new object[] { "1001-A-001:Cash:90.00:560001:A1:08-06-2024" }, await Row("PaymentCreditDetail", "PaymentNumber", p, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "areapin", "adharnum", "PaymentDate"));
-        Assert.Equal(new object[] { "2201-1-3:90.00:560001:A1:08-06-2024" }, await Row("PaymentDebitDetail", "PaymentNumber", p, "DebitByAccountId", "DebitAmount", "areapin", "adharnum", "PaymentDate"));
-        Assert.Equal(new object[] { "Debit:2201-1-3:Transportation:90.00:2024-06-08 00:00:00", "Credit:1001-A-001:Cash:90.00:2024-06-08 00:00:00" }, await Summary(p));
-        foreach (var (number, log) in new[] { (n, "Receipt:450:typo"), (p, "Payment:90:typo") })
-        {
-            Assert.Equal(new object[] { log }, await Row("tbl_RecPayEditDetails", "VoucherNumber", number, "VoucherType", "ChangedAmt", "Ereason"));
-        }
+        Assert.Equal(new object[] { "Debit:1001-A-001:Cash:450.00:2024-06-07 00:00:00", credit, credit,
+            "Debit:2201-1-3:Transportation:90.00:2024-06-08 00:00:00", "Credit:1001-A-001:Cash:90.00:2024-06-08 00:00:00" }, await Summary(n));
+        Assert.Equal(new object[] { "1001-A-001:Cash:90.00:560001:A1:08-06-2024" }, await Row("PaymentCreditDetail", "PaymentNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "areapin", "adharnum", "PaymentDate"));
+        Assert.Equal(new object[] { "2201-1-3:90.00:560001:A1:08-06-2024" }, await Row("PaymentDebitDetail", "PaymentNumber", n, "DebitByAccountId", "DebitAmount", "areapin", "adharnum", "PaymentDate"));
+        Assert.Equal(new object[] { "Receipt:450:typo", "Payment:90:typo" }, await Row("tbl_RecPayEditDetails", "VoucherNumber", n, "VoucherType", "ChangedAmt", "Ereason"));
     }
 
     [Fact]

@@ -200,15 +200,15 @@ public class StudentTests
     }
 
     [Fact]
-    public async Task AttendanceEntryStoresPresentOrAbsentAndTheMonthOfTheFirstDateField()
+    public async Task AttendanceEntryStoresPresentOrAbsentAndTheMonthOfTheStoredDate()
     {
         var sid = "S" + Backend.Unique();
         object Mark(string present, string date) => new { Sid = sid, StudentName = "Asha", Standard = "5", classs = "5A", IsPresent = present, AttendanceBy = "teacher", date };
 
         Assert.Equal((200, "\"success\""), await Backend.Post("api/Donation/PostatendanceData", new { AttendenceList = new[] { Mark("on", "03/04/2024"), Mark("off", "12/01/2024") } }));
 
-        // The month is named from the first field; the date itself is read day first (en-IN).
-        Assert.Equal(new object[] { "Present|March|2024-04-03|5A|teacher", "Absent|December|2024-01-12|5A|teacher" },
+        // Dates are read day first (en-IN); the month is the stored date's.
+        Assert.Equal(new object[] { "Present|April|2024-04-03|5A|teacher", "Absent|January|2024-01-12|5A|teacher" },
             await Backend.Sql("""select concat_ws('|', "IsPresent", "Month", "date"::date, "class", "AttendanceBy") from "tbl_Attendance" where "Sid" = $1 order by "Id" """, sid));
     }
 

@@ -527,8 +527,8 @@ namespace Application.Api.Controllers
                     }
                     var date = data1.AttendenceList[j].date.Split('/');
                     int yy = Convert.ToInt32(date[2]);
-                    int dd = Convert.ToInt32(date[1]);
-                    int mm = Convert.ToInt32(date[0]);
+                    int dd = Convert.ToInt32(date[0]);
+                    int mm = Convert.ToInt32(date[1]);
 
                     if (mm == 1)
                     {

@@ -503,7 +503,7 @@ namespace BILLING.API.Modules.Accounts
                 db.SaveChanges();
 
                 //All Receipts and Payments Update
-                var summarydata = db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == data1.PaymentNumber).ToList();
+                var summarydata = db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == data1.PaymentNumber && c.VoucherType == "Payment").ToList();
                 for (int i = 0; i < summarydata.Count; i++)
                 {
                     summarydata[i].Amount = data1.DebitAmount;

@@ -384,7 +384,7 @@ namespace BILLING.API.Modules.Accounts
                 db.tbl_RecPayEditDetails.Add(editdata);
                 db.SaveChanges();
 
-                List<tbl_AllReceiptsAndPayments> summarydata = db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == data1.ReceiptNumber).ToList();
+                List<tbl_AllReceiptsAndPayments> summarydata = db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == data1.ReceiptNumber && c.VoucherType == "Receipt").ToList();
                 for (int i = 0; i < summarydata.Count; i++)
                 {
                     summarydata[i].Amount = data1.CreditAmount;
