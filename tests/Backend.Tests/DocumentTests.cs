@@ -40,6 +40,14 @@ public class DocumentTests
         Assert.Equal(200, (await Backend.Upload("api/Custom/Uploadrecieptdoc", "rec.pdf", bytes, ("ReceiptNumber", n.ToString()))).Status);
         await AssertBlobHolds((string)(await Listed($"api/Custom/GetPerticularrecieptDocuments/{n}", "Recieptnumber", n.ToString()))["FileBlobLink"], bytes);
 
+        // A voucher's list holds every file uploaded for it.
+        await Backend.Upload("api/Custom/Uploadpaymentdoc", "pay2.pdf", bytes, ("PaymentNumber", n.ToString()));
+        await Backend.Upload("api/Custom/Uploadrecieptdoc", "rec2.pdf", bytes, ("ReceiptNumber", n.ToString()));
+        foreach (var (list, files) in new[] { ("GetPerticularpaymentDocuments", new[] { "pay.pdf", "pay2.pdf" }), ("GetPerticularrecieptDocuments", new[] { "rec.pdf", "rec2.pdf" }) })
+        {
+            Assert.Equal(files, Backend.Json((await Backend.Get($"api/Custom/{list}/{n}")).Body).AsArray().Select(d => (string)d["FileName"]).Order());
+        }
+
         Assert.Equal(200, (await Backend.Upload("api/Custom/Uploadcontradoc", "con.pdf", bytes, ("ContraEntryNumber", n.ToString()))).Status);
         await AssertBlobHolds((string)(await Listed("api/Custom/GetPerticularcontraDocuments", "Contranumber", n.ToString()))["FileBlobLink"], bytes);
     }

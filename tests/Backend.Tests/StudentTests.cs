@@ -33,13 +33,16 @@ public class StudentTests
     [Fact]
     public async Task RegisterEnableReadUpdateAndDeleteAStudent()
     {
-        // The next SID: the letters of the largest Sid, then its number plus one in four digits.
+        // The next SID: the letters of the largest Sid, then its number plus one in at least four digits.
         await Backend.Sql("""delete from "A_U_Management" where "UserName" like 'zSID%'; delete from "StudentHistory" where "SID" like 'zSID%'; """ +
-            """delete from "StudentRegistration" where "Sid" like 'zSID%'; insert into "StudentRegistration" ("Sid") values ('zSID0009')""");
-        var (grade, mobile, sid) = ("G" + Backend.Unique(), Phone(), "zSID0010");
+            """delete from "StudentRegistration" where "Sid" like 'zSID%'; insert into "StudentRegistration" ("Sid") values ('zSID9999'), ('zSID10000')""");
+        var (grade, mobile, sid) = ("G" + Backend.Unique(), Phone(), "zSID10001");
         var id = int.Parse(await Register(grade, mobile: mobile, field: "Id"));
         Assert.Equal($"Asha|2024-2025|{grade}|Active|Not-Done", await Row("StudentHistory", "SID", sid, "StudentName", "AcademicYear", "Standard", "Status", "PaymentStatus"));
-        Assert.Equal($"Asha|{mobile}|4|t|t", await Row("A_U_Management", "UserName", sid, "FirstName", "PhoneNumber", "UserRole", "IsActive", "\"Password\" <> \"ConfirmPassword\""));
+        Assert.Equal($"Asha|{mobile}|4|t|t", await Row("A_U_Management", "UserName", sid, "FirstName", "PhoneNumber", "UserRole", "IsActive", "\"Password\" = \"ConfirmPassword\""));
+        // Each login gets its own password: the old shared default does not open it.
+        var login = (int)(await Backend.Sql("""select "UserID" from "A_U_Management" where "UserName" = $1""", sid)).Single();
+        Assert.Equal("\"Wrong Password\"", (await Backend.Post("api/AuManagement/ResetNewPassword/", new { UserID = login, CurrentPassword = "<default-password>", NewPassword = "x" })).Body);
 
         Assert.Equal((200, $"\"{sid}\""), await Backend.Post($"api/StudentRegistrations/PostStudentID/{sid}"));
         Assert.True((bool)(await Read($"api/StudentRegistrations/GetStudentDetails/{sid}"))["IsEnabled"]);
@@ -56,7 +59,7 @@ public class StudentTests
         Assert.Equal(sid, await Register(grade));
         Assert.Equal((200, "\"suc\""), await Backend.Get($"api/Custom/DeleteStudentRegistration/{sid}"));
         Assert.Empty(await Backend.Sql("""select 1 from "StudentHistory" where "SID" = $1 union all select 1 from "StudentRegistration" where "Sid" = $1""", sid));
-        await Backend.Sql("""delete from "StudentRegistration" where "Sid" = 'zSID0009'""");
+        await Backend.Sql("""delete from "StudentRegistration" where "Sid" in ('zSID9999', 'zSID10000')""");
     }
 
     [Fact]
@@ -77,6 +80,11 @@ public class StudentTests
         Assert.Equal(new[] { $"{a}:Asha", $"{b}:Bala" }, every.Select(s => Show(s, "SID", "Name")).Order());
         var listed = (await Read($"api/Donation/Getstudentlist/{grade}")).AsArray();
         Assert.Equal(new[] { $"{a}:Asha:{mobile}:1 Main St:Mysuru:570001" }, listed.Select(s => Show(s, "SID", "StudentName", "Mobile", "address", "city", "pincode")));
+
+        // A history row whose registration is gone is left out of the list.
+        await Backend.Sql("""insert into "StudentHistory" ("SID", "Standard", "Status") values ($1, $2, 'NotActive')""", "GONE" + Backend.Unique(), grade);
+        every = (await Read($"api/StudentRegistrations/GetClassStudentsList/{grade}")).AsArray();
+        Assert.Equal(new[] { $"{a}:Asha", $"{b}:Bala" }, every.Select(s => Show(s, "SID", "Name")).Order());
     }
 
     [Fact]
@@ -84,6 +92,7 @@ public class StudentTests
     {
         var grade = "G" + Backend.Unique();
         var sid = await Register(grade);
+        Assert.Null((await Read($"api/StudentRegistrations/GetStudentData/{sid}"))["Amount"]);
         await Backend.Sql("""insert into "FeeMaster" ("CategoryId", "Standed", "Amount") values (1, $1, 2500)""", grade);
         await Backend.Sql("""insert into "StudentFeePaymentDetail" ("SID", "Ammount") values ($1, 1000), ($1, 250.50)""", sid);
 
@@ -156,6 +165,11 @@ public class StudentTests
         var sms = File.ReadLines(Path.Combine(Backend.Root, "run", "services", "sms", "messages.jsonl")).Select(Backend.Json);
         Assert.Contains(sms, m => (string)m["mobiles"] == paying && (string)m["message"] == message && (string)m["route"] == "4");
         Assert.Equal(new object[] { "1132-2-1:1500.00", "2201-1-1:1500.00" }, await Backend.Sql("""select "CreditToAccountId" || ':' || "CreditAmount" from "ReceiptCreditDetail" where "Narration" = $1 union all select "DebitByAccountId" || ':' || "DebitAmount" from "ReceiptDebitDetail" where "Narration" = $1""", $"{sid},Tuition Fee,{sid}"));
+        Assert.Empty(await Backend.Sql("""select 1 from "MinorGroupMaster" where "MinorGroupCode" in ('1132-2-1', '2201-1-1') and "CurrentBalance" is null"""));
+
+        // A second instalment: the due amount counts the earlier payment too.
+        var second = await Read("api/Donation/PostSaveOfflineFeeReceipt/", new { StudentName = "Asha", SID = sid, Standard = grade, AmountPaid = "1000", Mobile = paying, FeeType = categoryId.ToString() });
+        Assert.Equal("2500.00", (string)second["DueAmount"]);
 
         Assert.Equal("1500", (string)(await Read($"api/Donation/GetdonationReceiptDetails/{id}"))["AmountPaid"]);
         Assert.Equal(paying, (string)(await Read($"api/Donation/GetfeeDetails/{id}"))["Mobile"]);
@@ -223,17 +237,27 @@ public class StudentTests
         Assert.Equal($"Meena|t1|{today}", await Row("Biometric", "UserID", user, "UserName", "TemplateOne", "\"LastUpdate\"::date"));
 
         // A punch dated another day opens today's rows; today's punches then fill them one field at a time.
+        // Yesterday's row keeps its empty slots.
+        await Backend.Sql("""insert into "InOutData" ("EmpId", "EmpName", "InOne", "LastUpdate") values ($1, 'Meena', '09:00', now() - interval '1 day')""", user);
         foreach (var day in new[] { DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), today, today, today })
         {
             Assert.Equal(200, (await Backend.Post("api/Biometrics/PostPunchData", new { UserID = user, VerificationDate = day, Shift = "First Shift" })).Status);
         }
 
-        var inout = (await Row("InOutData", "EmpId", user, "EmpName", "InOne", "OutOne", "InTwo", "OutTwo", "coalesce(\"InThree\", '-')")).Split('|');
+        var rows = await Backend.Sql("""select concat_ws('|', "EmpName", "InOne", coalesce("OutOne", '-'), coalesce("InTwo", '-'), coalesce("OutTwo", '-'), coalesce("InThree", '-')) from "InOutData" where "EmpId" = $1 order by "Id" """, user);
+        Assert.Equal("Meena|09:00|-|-|-|-", rows[0]);
+        var inout = ((string)rows[1]).Split('|');
         Assert.Equal(("Meena", "-"), (inout[0], inout[5]));
         Assert.All(inout[1..5], t => Assert.Matches(@"^\d\d:\d\d$", t));
         var day1 = (await Row("AttendanceMst", "EmpId", user, "EmpName", "\"PunchDate\"::date", "FirstIn", "BreakOut", "BreakIn", "TotalBreak", "ExtraBreak")).Split('|');
         Assert.Equal(("Meena", today, "00:00"), (day1[0], day1[1], day1[6]));
         Assert.All(day1[2..5], t => Assert.Matches(@"^\d\d:\d\d$", t));
         Assert.Equal((TimeSpan.Parse(day1[4]) - TimeSpan.Parse(day1[3])).ToString(), day1[5]);
+
+        // Enrolled today, the first punch carries today's date and still opens the day.
+        var fresh = "EMP-" + Backend.Unique();
+        await Backend.Http.PostAsJsonAsync("api/Biometrics/PostBiometricsAuthentication", new { ID = 8, UserID = fresh, UserName = "Ravi", Shift = "Second Shift" });
+        Assert.Equal(200, (await Backend.Post("api/Biometrics/PostPunchData", new { UserID = fresh, VerificationDate = today, Shift = "Second Shift" })).Status);
+        Assert.Equal($"Ravi|{today}", await Row("AttendanceMst", "EmpId", fresh, "EmpName", "\"PunchDate\"::date"));
     }
 }

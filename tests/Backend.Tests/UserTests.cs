@@ -9,7 +9,7 @@ public class UserTests
     private static string Name(int n) => "user" + n;
     private static string Mail(int n) => $"u{n}@school.example";
     private static string Phone(int n) => "9" + n.ToString("D9");
-    private static object NewUser(int n, int role) => new { UserName = Name(n), Password = "old", FirstName = "First" + n, Email = Mail(n), PhoneNumber = Phone(n), UserRole = role, IsActive = true };
+    private static object NewUser(int n, int role) => new { UserName = Name(n), Password = "old", ConfirmPassword = "old", FirstName = "First" + n, Email = Mail(n), PhoneNumber = Phone(n), UserRole = role, IsActive = true };
     private static Task<(int Status, string Body)> Au(string job, object body = null) => Backend.Post("api/AuManagement/" + job, body);
     private static async Task Ok(string job, object body) => Assert.Equal(200, (await Au(job, body)).Status);
     private static async Task<int> Register(int n, int role) => (int)Backend.Json((await Backend.Post("api/Account/Register", NewUser(n, role))).Body)["UserID"];
@@ -58,6 +58,7 @@ public class UserTests
 
         Assert.Equal("First" + n, File.ReadAllText(Path.Combine(Backend.Root, $"run/services/Staff/{id}/name.txt")));
         Assert.Equal(new object[] { $"First{n}:{Mail(n)}:{Phone(n)}" }, await Backend.Sql("""select format('%s:%s:%s', "FacultyName", "EmailId", "ContactNo") from "FacultyMaster" where "UserUID" = $1""", id));
+        Assert.Equal(new object[] { "t" }, await User(id, "\"ConfirmPassword\" = \"Password\""));
         Assert.Equal("\"Success\"", await ChangePassword(id, "old", "new"));
     }
 
@@ -89,17 +90,25 @@ public class UserTests
             var users = await List("api/AuManagement/" + list);
             Assert.Equal("Role" + r, (string)users.Single(u => (int)u["UserID"] == id)["RoleName"]);
             Assert.DoesNotContain(users, u => (int)u["UserID"] == student);
+            Assert.All(users, u => Assert.Null(u["Password"]));
         }
         Assert.Equal($"\"Role{r}\"", (await Backend.Get($"api/AuManagement/GetUserRole?UserRole={r}")).Body);
         var forAdmin = await Ids("api/AuManagement/GetA_U_Managementfaculty/4");
         Assert.True(forAdmin.Contains(admin) && forAdmin.Contains(faculty) && !forAdmin.Contains(id));
         var forFaculty = await Ids("api/AuManagement/GetA_U_Managementfaculty/3");
         Assert.True(forFaculty.Contains(admin) && !forFaculty.Contains(faculty));
+        Assert.All((await List("api/AuManagement/GetA_U_Managementfaculty/4")).Concat(await List("api/AuManagement/GetA_U_Managementfaculty/3")), u => Assert.Null(u["Password"]));
 
         var details = Backend.Json((await Au($"PostUserDetails/{id}")).Body);
         Assert.Equal((Name(n), Mail(n), r), ((string)details["UserName"], (string)details["Email"], (int)details["UserRole"]));
+        Assert.Equal((null, null), (details["Password"], details["ConfirmPassword"]));
         var custom = await Read($"api/Custom/GetUserDetails/{id}");
         Assert.Equal(("First" + n, Phone(n), "Role" + r), ((string)custom["FirstName"], (string)custom["PhoneNumber"], (string)custom["RoleName"]));
+
+        // A user without a role is still read, with no role.
+        await Backend.Sql("""update "A_U_Management" set "UserRole" = null where "UserID" = $1""", id);
+        var roleless = await Read($"api/Custom/GetUserDetails/{id}");
+        Assert.Equal(("First" + n, null), ((string)roleless["FirstName"], roleless["UserRole"]));
     }
 
     [Fact]
@@ -133,6 +142,7 @@ public class UserTests
         Assert.Equal(new object[] { "f" }, await User(id, "\"IsNew\""));
 
         Assert.Equal(200, (await Backend.Put("api/AuManagement/PutUserInfo", new { UserID = id, Password = "third", ConfirmPassword = "third" })).Status);
+        Assert.Equal(new object[] { "t" }, await User(id, "\"ConfirmPassword\" = \"Password\""));
         Assert.Equal("\"Success\"", await ChangePassword(id, "third", "fourth"));
 
         await Ok("GetEmail", new { UserEmail = Mail(n) });
@@ -143,6 +153,7 @@ public class UserTests
         Assert.Equal(404, (await Au("GetEmail", new { UserEmail = "no" + Mail(n) })).Status);
 
         Assert.Equal(200, (await Backend.Put("api/AuManagement/PutUserInfoforResetpw", new { userId = id, Password = "fifth", ConfirmPassword = "fifth" })).Status);
+        Assert.Equal(new object[] { "t" }, await User(id, "\"ConfirmPassword\" = \"Password\""));
         Assert.Equal("\"Success\"", await ChangePassword(id, "fifth", "sixth"));
     }
 
@@ -178,6 +189,7 @@ public class UserTests
         Assert.Contains(await List("api/AuManagement/GetEmpList"), x => (string)x["EmpUniqueId"] == e && (string)x["EmpName"] == "Asha");
         var emp = await Read($"api/StudentRegistrations/GetempDetails/{e}");
         Assert.Equal(("Asha", 10000m, title), ((string)emp["EmpName"], (decimal)emp["BasicPay"], (string)emp["Designation"]));
+        Assert.Equal(404, (await Backend.Get($"api/StudentRegistrations/GetempDetails/NO{e}")).Status);
 
         var v = "VOL" + Backend.Unique();
         await Ok("PostEmpBasicInfovol", new { EmpUniqueId = v, EmpName = "Ravi", Qualification = "BSc" });
@@ -219,7 +231,7 @@ public class UserTests
         await Au("PostBonusInfo", new { EmpId = raised, BonusAmount = 500m });
         await Au("PostBonusInfo", new { EmpId = raised, BonusAmount = 300m });
         Assert.Equal(new object[] { "10000.00:12800.00" }, await Pay(raised));
-        Assert.Equal(new object[] { 500.00m }, await Backend.Sql("""select "BonusAmount" from "Bonus_Table" where "EmpId" = $1""", raised));
+        Assert.Equal(new object[] { 800.00m }, await Backend.Sql("""select "BonusAmount" from "Bonus_Table" where "EmpId" = $1""", raised));
     }
 
     [Fact]

@@ -47,7 +47,7 @@ namespace Application.Api.App.modules
                     Email = r.Email,
                     PhoneNumber = r.PhoneNumber,
                     UserName = r.UserName,
-                    UserRole = r.UserRole.Value,
+                    UserRole = r.UserRole,
                     RoleName = GetRoleName(r.UserRole),
                 };
                 return q;
@@ -310,19 +310,17 @@ namespace Application.Api.App.modules
         public List<Document> GetPerticularpaymentDocuments([FromUri(Name = "id")] int paymentnumber)
         {
             List<Document> docs = new List<Document>();
-            var r = _db.paymentfolderdetails.Where(c => c.Paymentnumber == paymentnumber.ToString()).Select(c => c).FirstOrDefault();
-            if (r == null)
+            foreach (var r in _db.paymentfolderdetails.Where(c => c.Paymentnumber == paymentnumber.ToString()).Select(c => c).ToList())
             {
-                return docs;
+                Document g = new Document
+                {
+                    Id = r.Id,
+                    Paymentnumber = r.Paymentnumber,
+                    FileName = r.FileName,
+                    FileBlobLink = r.FileBlobLink,
+                };
+                docs.Add(g);
             }
-            Document g = new Document
-            {
-                Id = r.Id,
-                Paymentnumber = r.Paymentnumber,
-                FileName = r.FileName,
-                FileBlobLink = r.FileBlobLink,
-            };
-            docs.Add(g);
 
             return docs;
         }
@@ -342,19 +340,17 @@ namespace Application.Api.App.modules
         public List<Documentr> GetPerticularrecieptDocuments([FromUri(Name = "id")] int recieptnumber)
         {
             List<Documentr> docs = new List<Documentr>();
-            var r = _db.recieptfolderdetails.Where(c => c.Recieptnumber == recieptnumber.ToString()).Select(c => c).FirstOrDefault();
-            if (r == null)
+            foreach (var r in _db.recieptfolderdetails.Where(c => c.Recieptnumber == recieptnumber.ToString()).Select(c => c).ToList())
             {
-                return docs;
+                Documentr g = new Documentr
+                {
+                    Id = r.Id,
+                    Recieptnumber = r.Recieptnumber,
+                    FileName = r.FileName,
+                    FileBlobLink = r.FileBlobLink,
+                };
+                docs.Add(g);
             }
-            Documentr g = new Documentr
-            {
-                Id = r.Id,
-                Recieptnumber = r.Recieptnumber,
-                FileName = r.FileName,
-                FileBlobLink = r.FileBlobLink,
-            };
-            docs.Add(g);
 
             return docs;
         }
@@ -652,7 +648,7 @@ namespace Application.Api.App.modules
         {
             ContraEntryCreditDetail contracred = _db.ContraEntryCreditDetails.Where(c => c.ContraEntryNumber == id).Select(c => c).FirstOrDefault();
             ContraEntryDebitDetail contradeb = _db.ContraEntryDebitDetails.Where(c => c.ContraEntryNumber == id).Select(c => c).FirstOrDefault();
-            contrafolderdetail contrafolder = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).Select(c => c).FirstOrDefault();
+            List<contrafolderdetail> contrafolder = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).Select(c => c).ToList();
             if (contracred == null && contradeb == null)
             {
                 return NotFound();
@@ -665,17 +661,21 @@ namespace Application.Api.App.modules
             {
                 _db.ContraEntryDebitDetails.Remove(contradeb);
             }
-            if (contrafolder != null)
-            {
-                _db.contrafolderdetails.Remove(contrafolder);
-            }
+            _db.contrafolderdetails.RemoveRange(contrafolder);
 
             await _db.SaveChangesAsync();
 
             return Ok();
         }
 
-
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
 
 

@@ -23,6 +23,7 @@ namespace Application.Api.App.modules.Admission
     public class StudentRegistrationsController : ApiController
     {
         private RENDARENEntities db = new RENDARENEntities();
+        private static readonly System.Threading.SemaphoreSlim studentIds = new System.Threading.SemaphoreSlim(1, 1);
 
         //GET: api/StudentRegistrations
 
@@ -65,6 +66,10 @@ namespace Application.Api.App.modules.Admission
             Emp_BasicInformation_Details student = db.Emp_BasicInformation_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
             Emp_Job_Details empjob = db.Emp_Job_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
             StudentRegistration user = db.StudentRegistrations.FirstOrDefault(c => c.Sid == id);
+            if (student == null || empjob == null)
+            {
+                return NotFound();
+            }
             string designname = db.DesignationMasters.Where(c => c.DesignationID == empjob.Designation).Select(c => c.DesignationName).FirstOrDefault();
             emp_detailsVM emp_details = new emp_detailsVM
             {
@@ -103,6 +108,10 @@ namespace Application.Api.App.modules.Admission
             List<emp_detailsVM> emp_Basic = new List<emp_detailsVM>();
 
             vol_BasicInformation_Details student = db.vol_BasicInformation_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
+            if (student == null)
+            {
+                return NotFound();
+            }
             emp_detailsVM emp_details = new emp_detailsVM
             {
                 AadharNumber = student.AadharNumber,
@@ -275,75 +284,86 @@ namespace Application.Api.App.modules.Admission
         [ResponseType(typeof(StudentRegistration))]
         public async Task<IHttpActionResult> PostStudentRegistration(StudentRegistration student)
         {
-             string studentid = db.StudentRegistrations.Max(c => c.Sid);
+            // One registration at a time takes the next SID and stores it, so two never get the same one.
+            await studentIds.WaitAsync();
+            try
+            {
+                string studentid = db.StudentRegistrations.OrderByDescending(c => c.Sid.Length).ThenByDescending(c => c.Sid).Select(c => c.Sid).FirstOrDefault();
 
            
 
 
-            string newStr = "";
-            if(studentid==null)
-            {
-                newStr = "SID0000";
+                string newStr = "";
+                if(studentid==null)
+                {
+                    newStr = "SID0000";
+                }
+                else { 
+                string son = studentid.ToString();
+                string sonDigits = new string(son.ToArray().Where(c => Char.IsDigit(c)).ToArray());
+                string sonLetter = new string(son.ToArray().Where(c => Char.IsLetter(c)).ToArray());
+                int a = Convert.ToInt32(sonDigits);
+                string b = sonLetter;
+                int sonAddOne = ++a;
+                newStr = b + sonAddOne.ToString("D4");
+
+                }
+                student.Sid = newStr;
+
+                // Each student login gets a password of its own, random; the student sets one through the reset mail.
+                string hashedPassword = Application.Security.PasswordHashing.SecurePasswordHasher.Hash(Guid.NewGuid().ToString("N"));
+                A_U_Management aa = new A_U_Management
+                {
+                    ConfirmPassword= hashedPassword,
+                    IsActive = true,
+                    PhoneNumber = student.MobileNumber,
+                    FirstName = student.FirstName,
+                    LastName = student.LastName,
+                    UserName = student.Sid,
+                    UserRole = 4, // Student
+                    Email = student.Email,
+                    DateofBirth = student.DateofBirth,
+                    Password = hashedPassword,
+                    Gender = student.Gender,
+                    LastUpdated = DateTime.Now,
+                    IsNew = false
+                };
+
+                string sName = student.FirstName;
+
+                StudentHistory sh = new StudentHistory
+                {
+                    SID = student.Sid,
+                    StudentName = sName,
+                    AcademicYear = student.AcademicYear,
+                    Standard = student.AdmissionGrade,
+                    Status = "Active",
+                    PaymentStatus = "Not-Done",
+                };
+                try
+                {
+
+                    db.StudentRegistrations.Add(student);
+                    await db.SaveChangesAsync();
+
+
+                    db.StudentHistories.Add(sh);
+                    await db.SaveChangesAsync();
+
+
+                    db.A_U_Management.Add(aa);
+                   await db.SaveChangesAsync();
+
+
+                }
+                catch (System.Data.Entity.Validation.DbEntityValidationException e)
+                {
+                    throw e;
+                }
             }
-            else { 
-            string son = studentid.ToString();
-            string sonDigits = new string(son.ToArray().Where(c => Char.IsDigit(c)).ToArray());
-            string sonLetter = new string(son.ToArray().Where(c => Char.IsLetter(c)).ToArray());
-            int a = Convert.ToInt32(sonDigits);
-            string b = sonLetter;
-            int sonAddOne = ++a;
-            newStr = b + sonAddOne.ToString("D4");
-
-            }
-            student.Sid = newStr;
-
-            A_U_Management aa = new A_U_Management
+            finally
             {
-                ConfirmPassword= "<default-password>",
-                IsActive = true,
-                PhoneNumber = student.MobileNumber,
-                FirstName = student.FirstName,
-                LastName = student.LastName,
-                UserName = student.Sid,
-                UserRole = 4, // Student
-                Email = student.Email,
-                DateofBirth = student.DateofBirth,
-                Password = Application.Security.PasswordHashing.SecurePasswordHasher.Hash("<default-password>"),
-                Gender = student.Gender,
-                LastUpdated = DateTime.Now,
-                IsNew = false
-            };
-
-            string sName = student.FirstName;
-
-            StudentHistory sh = new StudentHistory
-            {
-                SID = student.Sid,
-                StudentName = sName,
-                AcademicYear = student.AcademicYear,
-                Standard = student.AdmissionGrade,
-                Status = "Active",
-                PaymentStatus = "Not-Done",
-            };
-            try
-            {
-
-                db.StudentRegistrations.Add(student);
-                await db.SaveChangesAsync();
-
-
-                db.StudentHistories.Add(sh);
-                await db.SaveChangesAsync();
-
-
-                db.A_U_Management.Add(aa);
-               await db.SaveChangesAsync();
-
-
-            }
-            catch (System.Data.Entity.Validation.DbEntityValidationException e)
-            {
-                throw e;
+                studentIds.Release();
             }
 
             StudentDetails sd = new StudentDetails()
@@ -371,6 +391,10 @@ namespace Application.Api.App.modules.Admission
         {
 
             StudentRegistration user = db.StudentRegistrations.Where(c => c.Sid == id).FirstOrDefault();
+            if (user == null)
+            {
+                return NotFound();
+            }
 
             user.IsEnabled = true;
             db.Entry(user).State = EntityState.Modified;
@@ -396,7 +420,7 @@ namespace Application.Api.App.modules.Admission
                             {
                                 StudentInfo = st,
                                 Standard = sh.Standard,
-                                Amount = feemaster.Amount
+                                Amount = feemaster?.Amount
                             };
                            
                 return Ok(studAmount);
@@ -422,6 +446,10 @@ namespace Application.Api.App.modules.Admission
         {
             decimal? totamount = 0;
             StudentRegistration application = db.StudentRegistrations.Where(s => s.Sid == id).FirstOrDefault();
+            if (application == null)
+            {
+                return NotFound();
+            }
             List<StudentFeePaymentDetail> pdetails = db.StudentFeePaymentDetails.Where(p => p.SID == id).ToList();
 
             foreach (var item in pdetails)
@@ -457,6 +485,10 @@ namespace Application.Api.App.modules.Admission
         {
            
             EnquiryForm forms = db.EnquiryForms.Where(s => s.SLNum == id).FirstOrDefault();
+            if (forms == null)
+            {
+                return NotFound();
+            }
 
             EnquiryForm objForm = new EnquiryForm
             {
@@ -508,6 +540,10 @@ namespace Application.Api.App.modules.Admission
             foreach (var item in list)
             {
                 StudentRegistration stu = db.StudentRegistrations.Where(n => n.Sid == item.SID).FirstOrDefault();
+                if (stu == null)
+                {
+                    continue;
+                }
                 Student st = new Student
                 {
                     Name = stu.FirstName,
@@ -625,6 +661,7 @@ namespace Application.Api.App.modules.Admission
                 };
                 db.ErrorTables.Add(e);
                 db.SaveChanges();
+                return InternalServerError(ex);
             }
             return Ok(filepath);
         }
@@ -659,7 +696,7 @@ namespace Application.Api.App.modules.Admission
         public string postStudentImageDetailss([FromUri(Name = "id")] string id)
         {
             string vecode;
-            string vendoridcode = db.StudentImages.Max(c => c.Sid);
+            string vendoridcode = db.StudentImages.OrderByDescending(c => c.Sid.Length).ThenByDescending(c => c.Sid).Select(c => c.Sid).FirstOrDefault();
             if (vendoridcode == null)
             {
                 vecode = "SID0000";

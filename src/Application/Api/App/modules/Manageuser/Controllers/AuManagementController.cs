@@ -66,7 +66,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                     FirstName = data.FirstName,
                     IsActive = data.IsActive,
                     LastUpdated = data.LastUpdated,
-                    Password = data.Password,
                     PhoneNumber = data.PhoneNumber,
                     UserID = data.UserID,
                     UserName = data.UserName,
@@ -181,7 +180,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                         FirstName = data.FirstName,
                         IsActive = data.IsActive,
                         LastUpdated = data.LastUpdated,
-                        Password = data.Password,
                         PhoneNumber = data.PhoneNumber,
                         UserID = data.UserID,
                         UserName = data.UserName,
@@ -203,7 +201,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                         FirstName = data.FirstName,
                         IsActive = data.IsActive,
                         LastUpdated = data.LastUpdated,
-                        Password = data.Password,
                         PhoneNumber = data.PhoneNumber,
                         UserID = data.UserID,
                         UserName = data.UserName,
@@ -232,7 +229,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                     FirstName = data.FirstName,
                     IsActive = data.IsActive,
                     LastUpdated = data.LastUpdated,
-                    Password = data.Password,
                     PhoneNumber = data.PhoneNumber,
                     UserID = data.UserID,
                     UserName = data.UserName,
@@ -327,7 +323,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                 au.UserName = aUManagement.UserName;
                 au.Password = SecurePasswordHasher.Hash(aUManagement.Password);
 
-                au.ConfirmPassword = aUManagement.ConfirmPassword;
+                au.ConfirmPassword = au.Password;
                 au.DateofBirth = aUManagement.DateofBirth;
                 au.Email = aUManagement.Email;
                 au.PhoneNumber = aUManagement.PhoneNumber;
@@ -381,14 +377,16 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
             //Fetch Userdetails
             var finduser = db.A_U_Management.Where(c => c.UserID == userid).FirstOrDefault();
+            if (finduser == null)
+            {
+                return null;
+            }
             UserViewModel uv = new UserViewModel()
             {
                 UserID = finduser.UserID,
                 FirstName = finduser.FirstName,
                 LastName = finduser.LastName,
                 UserName = finduser.UserName,
-                Password = finduser.Password,
-                ConfirmPassword = finduser.ConfirmPassword,
                 DateofBirth = finduser.DateofBirth,
                 Email = finduser.Email,
                 PhoneNumber = finduser.PhoneNumber,
@@ -448,7 +446,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
             var details = db.A_U_Management.Where(c => c.UserID == passwordchange.UserID).FirstOrDefault();
             details.Password = SecurePasswordHasher.Hash(passwordchange.Password);
-            details.ConfirmPassword = passwordchange.ConfirmPassword;
+            details.ConfirmPassword = details.Password;
 
 
             db.Entry(details).State = EntityState.Modified;
@@ -467,6 +465,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
 
             var getUserDetails = db.A_U_Management.Where(c => c.UserID == passChange.UserID).Select(c => c).FirstOrDefault();
+            if (getUserDetails == null)
+            {
+                return NotFound();
+            }
 
             bool passwordVerified = SecurePasswordHasher.Verify(passChange.CurrentPassword, getUserDetails.Password);
 
@@ -535,7 +537,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
             var details = db.A_U_Management.Where(c => c.UserID == reset.userId).FirstOrDefault();
             details.Password = SecurePasswordHasher.Hash(reset.Password);
-            details.ConfirmPassword = reset.ConfirmPassword;
+            details.ConfirmPassword = details.Password;
 
 
             db.Entry(details).State = EntityState.Modified;
@@ -631,7 +633,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
             try
             {
                 var data = db.Acceptorrejects.Where(c => c.Id == data1.ID).FirstOrDefault();
-
+                if (data == null)
+                {
+                    return NotFound();
+                }
 
                 data.ModifiedBy = "Admin";
                 data.ModifiedOn = DateTime.Now;
@@ -658,6 +663,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
 
             Acceptorreject data = await Task.Run(() => db.Acceptorrejects.FindAsync(id));
+            if (data == null)
+            {
+                return NotFound();
+            }
 
             await Task.Run(() => db.Acceptorrejects.Remove(data));
             await db.SaveChangesAsync();
@@ -754,6 +763,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                 var allowance= db.Emp_Allowance_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).FirstOrDefault();
 
                 var Deduction=db.Emp_Deduction_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).FirstOrDefault();
+                if (empjob == null || allowance == null || Deduction == null)
+                {
+                    return NotFound();
+                }
                 empjob.BasicPay = GetNewbasicAmount(getbasicsalary, salaryIncrementAmount);
                 empjob.NewBasicPay = GetNewbasicAmount(getbasicsalary, salaryIncrementAmount);
                 empjob.FixedinAmt = GetFixedAmt(getbasicsalary, salaryIncrementAmount);
@@ -793,6 +806,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                 var allowance = db.Emp_Allowance_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).FirstOrDefault();
 
                 var Deduction = db.Emp_Deduction_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).FirstOrDefault();
+                if (empjob == null || allowance == null || Deduction == null)
+                {
+                    return NotFound();
+                }
                 empjob.BasicPay = GetNewbasicAmount(getbasicsalary, Convert.ToDecimal(incrementsalary.SalaryIncrementAmount));
                 empjob.NewBasicPay = GetNewbasicAmount(getbasicsalary, Convert.ToDecimal(incrementsalary.SalaryIncrementAmount));
                 empjob.FixedinAmt = GetFixedAmt(getbasicsalary, Convert.ToDecimal(incrementsalary.SalaryIncrementAmount));
@@ -888,6 +905,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
             if (emp == null)
             {
                 db.Bonus_Table.Add(bonus);
+            }
+            else
+            {
+                emp.BonusAmount = emp.BonusAmount + bonus.BonusAmount;
             }
 
           
