@@ -112,7 +112,8 @@ namespace Application.Api.Controllers
             var catid = Convert.ToInt32(data.FeeType);
             var feetype = db.FeeCategoryMasters.Where(c => c.CategoryId == catid).Select(c => c.CategoryName).FirstOrDefault();
             var amount = db.FeeMasters.Where(c => c.CategoryId == catid && c.Standed == data.Standard).Select(c => c.Amount).FirstOrDefault();
-            var due = Convert.ToDecimal(data.AmountPaid);
+            // Earlier instalments of this fee for the same standard are paid too.
+            var due = Convert.ToDecimal(data.AmountPaid) + db.OfflineFeeDetailsTables.Where(c => c.SID == data.SID && c.FeeType == feetype && c.Standard == data.Standard).Select(c => c.AmountPaid).ToList().Sum(c => Convert.ToDecimal(c));
             var dueAmt = amount - due;
             OfflineFeeDetailsTable dt = new OfflineFeeDetailsTable
             {
@@ -187,13 +188,15 @@ namespace Application.Api.Controllers
                     stream.Write(data1, 0, data1.Length);
                 }
                 //Get the response
-                HttpWebResponse response = (HttpWebResponse)httpWReq.GetResponse();
-                StreamReader reader = new StreamReader(response.GetResponseStream());
-                string responseString = reader.ReadToEnd();
+                using (HttpWebResponse response = (HttpWebResponse)httpWReq.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    string responseString = reader.ReadToEnd();
 
-                //Close the response
-                reader.Close();
-                response.Close();
+                    //Close the response
+                    reader.Close();
+                    response.Close();
+                }
             }
             catch (SystemException)
             {
@@ -308,11 +311,11 @@ namespace Application.Api.Controllers
                 var CrCurrntBln = db.MinorGroupMasters.Where(c => c.MinorGroupCode == craccountid).FirstOrDefault();
                 if (CrCurrntBln.CurrentBalance == 0)
                 {
-                    CrCurrntBln.CurrentBalance = credit.CreditAccountCurrentBalance + CrCurrntBln.OpeningBalance;
+                    CrCurrntBln.CurrentBalance = credit.CreditAccountCurrentBalance + CrCurrntBln.OpeningBalance ?? CrCurrntBln.CurrentBalance;
                 }
                 else
                 {
-                    CrCurrntBln.CurrentBalance = credit.CreditAccountCurrentBalance;
+                    CrCurrntBln.CurrentBalance = credit.CreditAccountCurrentBalance ?? CrCurrntBln.CurrentBalance;
                 }
                 db.Entry(CrCurrntBln).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
@@ -359,11 +362,11 @@ namespace Application.Api.Controllers
                 var DrCurrntBln = db.MinorGroupMasters.Where(c => c.MinorGroupCode == draccountid).FirstOrDefault();
                 if (DrCurrntBln.CurrentBalance == 0)
                 {
-                    DrCurrntBln.CurrentBalance = debit.DebitAccountCurrentBalance + DrCurrntBln.OpeningBalance;
+                    DrCurrntBln.CurrentBalance = debit.DebitAccountCurrentBalance + DrCurrntBln.OpeningBalance ?? DrCurrntBln.CurrentBalance;
                 }
                 else
                 {
-                    DrCurrntBln.CurrentBalance = debit.DebitAccountCurrentBalance;
+                    DrCurrntBln.CurrentBalance = debit.DebitAccountCurrentBalance ?? DrCurrntBln.CurrentBalance;
                 }
                 db.Entry(DrCurrntBln).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();

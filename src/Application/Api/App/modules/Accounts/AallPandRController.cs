@@ -30,6 +30,8 @@ namespace Application.Api.App.modules.Accounts
         [HttpPost]
         public IHttpActionResult PostReceiptpandl(CreditDebitListVM receiptdata1)
         {
+            // Every line is stored or none: a line that fails undoes those saved before it.
+            var transaction = _db.Database.BeginTransaction();
             try
             {
                 if (receiptdata1.CreditList != null && receiptdata1.DebitList !=null)
@@ -88,10 +90,12 @@ namespace Application.Api.App.modules.Accounts
                     }
                     
                 }
+                transaction.Commit();
                 return Ok(1);
             }
             catch (Exception ex)
             {
+                transaction.Rollback();
                 throw ex;
             }
         }
@@ -99,6 +103,8 @@ namespace Application.Api.App.modules.Accounts
         [HttpPost]
         public IHttpActionResult PostPaymentpandl(PaymentCreditDebitListVM paymentdata1)
         {
+            // Every line is stored or none: a line that fails undoes those saved before it.
+            var transaction = _db.Database.BeginTransaction();
             try
             {
                 if (paymentdata1.PaymentCreditList != null && paymentdata1.PaymentDebitList != null)
@@ -158,12 +164,23 @@ namespace Application.Api.App.modules.Accounts
                     }
 
                  }
+                transaction.Commit();
                 return Ok(1);
             }
             catch (Exception ex)
             {
+                transaction.Rollback();
                 throw ex;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _db.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         #region PaymentEntry

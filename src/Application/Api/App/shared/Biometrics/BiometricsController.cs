@@ -67,7 +67,7 @@ namespace Application.Api.App.shared.Biometrics
                 //checking for add in old punching days to inout table
                 // when the first user is not updated
                 var inout = db.InOutDatas.Where(c => c.EmpId == punch.UserID).OrderByDescending(C => C.Id).FirstOrDefault();
-                if (inout != null)
+                if (inout != null && inout.LastUpdate >= DateTime.Today) // only today's row takes today's punches
                 {
                     if (inout.OutOne == null) // updating latest outone values when add null
                     {
@@ -103,7 +103,7 @@ namespace Application.Api.App.shared.Biometrics
 
                 if (punch.Shift == "First Shift") // if first shift users
                 {
-                    if (verdate != DateTime.Today) //  checking purpose if prper user  firstset punch
+                    if (verdate != DateTime.Today || !db.AttendanceMsts.Any(c => c.EmpId == punch.UserID && c.PunchDate == verdate)) //  checking purpose if prper user  firstset punch
                     {
                         AttendanceMst att = new AttendanceMst()
                         {
@@ -162,7 +162,7 @@ namespace Application.Api.App.shared.Biometrics
                 }
                 else if (punch.Shift == "Second Shift")
                 {
-                    if (verdate != DateTime.Today) //  checking purpose if prper user  firstset punch
+                    if (verdate != DateTime.Today || !db.AttendanceMsts.Any(c => c.EmpId == punch.UserID && c.PunchDate == verdate)) //  checking purpose if prper user  firstset punch
                     {
                         AttendanceMst att = new AttendanceMst()
                         {
@@ -298,15 +298,15 @@ namespace Application.Api.App.shared.Biometrics
 
                 int LH = LHH;
                 int LM = LMM;
-                if (LM < 59 && LM > 0)
+                if (LM > 0)
                 {
-                    ToutHrs = 0;
+                    ToutHrs = 20 - LH;
                 }
                 else
                 {
                     ToutHrs = 21 - LH;
                 }
-                int ToutMin = Gettoutmin(LM, 60);
+                int ToutMin = Gettoutmin(LM, 60) % 60;
                 earlyOut = GetActualValue(ToutHrs) + ":" + GetActualValue(ToutMin);
             }
             return earlyOut;
@@ -318,17 +318,17 @@ namespace Application.Api.App.shared.Biometrics
             int LHH = 0; int LMM = 0;
             var CHH = DateTime.Now.TimeOfDay.Hours;
             var CMM = DateTime.Now.TimeOfDay.Minutes;
-            if (CHH <= 9 && CMM <= 45)//checking purpose
+            if (CHH * 60 + CMM <= 9 * 60 + 45)//checking purpose
             {
                 LHH = CHH;
                 LMM = CMM;//9-9beaocuse of 45min system 7 hrs. job 
                 int LH = LHH;
                 int LM = LMM;
-                int ToutHrs = 9 - LH;
-                int ToutMin = Gettoutmin(LM, 45);
+                int ToutHrs = (9 * 60 + 45 - (LH * 60 + LM)) / 60;
+                int ToutMin = (9 * 60 + 45 - (LH * 60 + LM)) % 60;
                 earlyIn = GetActualValue(ToutHrs) + ":" + GetActualValue(ToutMin);
             }
-            else if (CHH >= 9 && CMM >= 45)
+            else if (CHH * 60 + CMM > 9 * 60 + 45)
             {
                 earlyIn = "0" + 0.ToString() + ":0" + 0.ToString();
             }
@@ -341,7 +341,7 @@ namespace Application.Api.App.shared.Biometrics
             int LHH = 0; int LMM = 0;
             var CHH = DateTime.Now.TimeOfDay.Hours;
             var CMM = DateTime.Now.TimeOfDay.Minutes;
-            if (CHH >= 9 && CMM >= 45)
+            if (CHH * 60 + CMM >= 9 * 60 + 45)
             {
                 LHH = CHH;
                 LMM = CMM;
@@ -350,11 +350,11 @@ namespace Application.Api.App.shared.Biometrics
                 int LH = LHH;
                 int LM = LMM;
 
-                int linHrs = LH - 9;
-                int linMin = Gettoutmin(LM, 45);
-                lateIn = "0" + GetActualValue(linHrs) + ":0" + GetActualValue(linMin);
+                int linHrs = (LH * 60 + LM - (9 * 60 + 45)) / 60;
+                int linMin = (LH * 60 + LM - (9 * 60 + 45)) % 60;
+                lateIn = GetActualValue(linHrs) + ":" + GetActualValue(linMin);
             }
-            else if (CHH <= 9 && CMM <= 45)
+            else if (CHH * 60 + CMM < 9 * 60 + 45)
             {
                 lateIn = "0" + 0.ToString() + ":0" + 0.ToString();
             }
@@ -410,7 +410,7 @@ namespace Application.Api.App.shared.Biometrics
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
             int Part1SS = Convert.ToInt32(firstpart[2]);
-            int diffmin = Part1MM;
+            int diffmin = Part1HH * 60 + Part1MM;
             if (diffmin <= 45)
             {
                 extraBreak = "0" + 0.ToString() + ":0" + 0.ToString();
@@ -418,7 +418,7 @@ namespace Application.Api.App.shared.Biometrics
             else if (diffmin > 45)
             {
                 int rawdiffmin = diffmin - 45;
-                extraBreak = Part1HH.ToString() + ":" + rawdiffmin.ToString();
+                extraBreak = (rawdiffmin / 60).ToString() + ":" + (rawdiffmin % 60).ToString();
             }
             return extraBreak;
         }
@@ -455,15 +455,15 @@ namespace Application.Api.App.shared.Biometrics
                 int LM = LMM;
 
                 int ToutHrs = 0;
-                if (LM < 59 && LM > 0)
+                if (LM > 0)
                 {
-                    ToutHrs = 0;
+                    ToutHrs = 10 - LH;
                 }
                 else
                 {
                     ToutHrs = 11 - LH;
                 }
-                int ToutMin = Gettoutmin(LM, 60);
+                int ToutMin = Gettoutmin(LM, 60) % 60;
                 earlyIn = GetActualValue(ToutHrs) + ":" + GetActualValue(ToutMin);
             }
             else if (CHH >= 11 && CMM > 0)
@@ -540,7 +540,7 @@ namespace Application.Api.App.shared.Biometrics
                 int ToutMin = Gettoutmin(LM, 30);
                 lateOut = GetActualValue(ToutHrs) + ":" + ToutMin.ToString();
             }
-            else if (CHH >= 19 && CMM < 30)
+            else if (CHH >= 20 && CMM < 30)
             {
                 LHH = CHH;
                 LMM = CMM;//19-19beaocuse of 30min mini 9 hrs. job 
@@ -549,8 +549,8 @@ namespace Application.Api.App.shared.Biometrics
                 var LH = LHH;
                 var LM = LMM;
 
-                var ToutHrs = LH - 19;
-                var ToutMin = Gettoutmin(LM, 30);
+                var ToutHrs = LH - 20;
+                var ToutMin = LM + 30;
                 lateOut = ToutHrs.ToString() + ":" + ToutMin.ToString();
             }
             else
@@ -558,6 +558,15 @@ namespace Application.Api.App.shared.Biometrics
                 lateOut = "0" + 0.ToString() + ":0" + 0.ToString();
             }
             return lateOut;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
         }
         #endregion
 
