@@ -14,16 +14,16 @@ public class VoucherTests
         return line;
     }
 
-    public static object Receipt(int number, string date = "05-06-2024") => new
+    public static object Receipt(int number, string date = "05-06-2024", int branch = 1) => new
     {
-        ReceiptDate = date, ChequeNumber = "CH" + number, Narration = "fees", name = "Payer", BranchId = 1,
+        ReceiptDate = date, ChequeNumber = "CH" + number, Narration = "fees", name = "Payer", BranchId = branch,
         CreditList = new[] { Line("Credit", number, Accounts.Tuition, 300, date), Line("Credit", number, Accounts.Books, 200, date) },
         DebitList = new[] { Line("Debit", number, Accounts.Cash, 500, date) },
     };
 
-    public static object Payment(int number, string date = "05-06-2024") => new
+    public static object Payment(int number, string date = "05-06-2024", int branch = 1) => new
     {
-        PaymentDate = date, ChequeNumber = "PC" + number, Narration = "supplies", name = "Vendor", BranchId = 1,
+        PaymentDate = date, ChequeNumber = "PC" + number, Narration = "supplies", name = "Vendor", BranchId = branch,
         PaymentCreditList = new[] { Line("Credit", number, Accounts.Bank, 250, date, "Payment", "PaymentNumber", "PaymentDate") },
         PaymentDebitList = new[] { Line("Debit", number, Accounts.Transport, 250, date, "Payment", "PaymentNumber", "PaymentDate") },
     };
@@ -34,18 +34,22 @@ public class VoucherTests
     public static Task<List<object>> Summary(int n, string type) =>
         Backend.Sql("select \"DebitORCredit\" || ':' || \"AccountId\" || ':' || \"AccountName\" || ':' || \"Amount\" from \"tbl_AllReceiptsAndPayments\" where \"TransactionNumber\" = $1 and \"VoucherType\" = $2 order by \"Id\"", n, type);
 
+    private static Task<List<object>> Branches(int n, string type) =>
+        Backend.Sql("select \"BranchId\" from \"tbl_AllReceiptsAndPayments\" where \"TransactionNumber\" = $1 and \"VoucherType\" = $2", n, type);
+
     [Fact]
     public async Task ReceiptStoresBothSidesAndASummaryRowPerLine()
     {
         await Accounts.Ready;
         var n = Backend.Unique();
 
-        var (status, body) = await Backend.Post("api/Receipt/PostReceipt", Receipt(n));
+        var (status, body) = await Backend.Post("api/Receipt/PostReceipt", Receipt(n, branch: 2));
 
         Assert.Equal((200, "1"), (status, body));
         Assert.Equal(new object[] { "2201-1-1:300.00", "2201-1-5:200.00" }, await Rows("ReceiptCreditDetail", "ReceiptNumber", "CreditToAccountId", "CreditAmount", n));
         Assert.Equal(new object[] { "1001-A-001:500.00" }, await Rows("ReceiptDebitDetail", "ReceiptNumber", "DebitByAccountId", "DebitAmount", n));
         Assert.Equal(new object[] { "Debit:1001-A-001:Cash:500.00", "Credit:2201-1-1:Tuition Fee:300.00", "Credit:2201-1-5:Textbooks:200.00" }, await Summary(n, "Receipt"));
+        Assert.Equal(new object[] { 2, 2, 2 }, await Branches(n, "Receipt"));
         var read = Backend.Json((await Backend.Get($"api/Report/GetRecData/{n}")).Body);
         Assert.Equal("Tuition Fee", (string)read["CreditToAccountName"]);
         Assert.Equal("CH" + n, (string)read["ChequeNumber"]);
@@ -57,11 +61,11 @@ public class VoucherTests
         await Accounts.Ready;
         var n = Backend.Unique();
 
-        Assert.Equal("1", (await Backend.Post("api/Payment/PostPaymentData", Payment(n, "05-02-2025"))).Body);
+        Assert.Equal("1", (await Backend.Post("api/Payment/PostPaymentData", Payment(n, "05-02-2025", 3))).Body);
         Assert.Equal(new object[] { "1001-1-002:250.00" }, await Rows("PaymentCreditDetail", "PaymentNumber", "CreditToAccountId", "CreditAmount", n));
         Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", "DebitByAccountId", "DebitAmount", n));
         Assert.Equal(new object[] { "2024-2025" }, await Backend.Sql("select \"FinancialYear\" from \"PaymentDebitDetail\" where \"PaymentNumber\" = $1", n));
-        Assert.Equal(2, (await Summary(n, "Payment")).Count);
+        Assert.Equal(new object[] { 3, 3 }, await Branches(n, "Payment"));
 
         var old = Backend.Unique();
         Assert.Equal("0", (await Backend.Post("api/Payment/PostPaymentData", Payment(old, "31-03-2024"))).Body);
@@ -78,13 +82,24 @@ public class VoucherTests
 
         Assert.Equal("1", (await Backend.Post("api/GetMethods/PostReceipt", Receipt(r))).Body);
         Assert.Equal("1", (await Backend.Post("api/GetMethods/PostPaymentData", Payment(p))).Body);
-        // This path takes the date's own year as the first year of the financial year.
-        Assert.Equal("0", (await Backend.Post("api/GetMethods/PostPaymentData", Payment(Backend.Unique(), "05-02-2025"))).Body);
+        // January to March belong to the financial year that began the April before.
+        Assert.Equal("1", (await Backend.Post("api/GetMethods/PostReceipt", Receipt(Backend.Unique(), "05-02-2025"))).Body);
+        Assert.Equal("1", (await Backend.Post("api/GetMethods/PostPaymentData", Payment(Backend.Unique(), "05-02-2025"))).Body);
+        Assert.Equal("0", (await Backend.Post("api/GetMethods/PostPaymentData", Payment(Backend.Unique(), "05-02-2024"))).Body);
 
         Assert.Equal(new object[] { "Credit:2201-1-1:Tuition Fee:300.00", "Credit:2201-1-5:Textbooks:200.00", "Debit:1001-A-001:Cash:500.00" }, await Summary(r, "Receipt"));
         Assert.Equal(2, (await Rows("ReceiptCreditDetail", "ReceiptNumber", "CreditToAccountId", "CreditAmount", r)).Count);
         Assert.Equal(new object[] { "Credit:1001-1-002:Bank:250.00", "Debit:2201-1-3:Transportation:250.00" }, await Summary(p, "Payment"));
         Assert.Equal(new object[] { "2201-1-3:250.00" }, await Rows("PaymentDebitDetail", "PaymentNumber", "DebitByAccountId", "DebitAmount", p));
+
+        // A line that cannot be read after others were: nothing of the voucher stays.
+        var (broken, paid) = (Backend.Unique(), Backend.Unique());
+        var receipt = new { ReceiptDate = "05-06-2024", CreditList = new[] { Line("Credit", broken, Accounts.Tuition, 10) }, DebitList = new[] { Line("Debit", broken, Accounts.Cash, 10, "31-02-2024") } };
+        var payment = new { PaymentDate = "05-06-2024", PaymentCreditList = new[] { Line("Credit", paid, Accounts.Bank, 10, type: "Payment", numberName: "PaymentNumber", dateName: "PaymentDate") },
+            PaymentDebitList = new[] { Line("Debit", paid, Accounts.Transport, 10, "31-02-2024", "Payment", "PaymentNumber", "PaymentDate") } };
+        Assert.Equal(500, (await Backend.Post("api/GetMethods/PostReceipt", receipt)).Status);
+        Assert.Equal(500, (await Backend.Post("api/GetMethods/PostPaymentData", payment)).Status);
+        Assert.Empty((await Summary(broken, "Receipt")).Concat(await Summary(paid, "Payment")));
     }
 
     [Fact]

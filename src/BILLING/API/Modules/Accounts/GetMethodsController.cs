@@ -25,16 +25,19 @@ namespace BILLING.API.Modules.Accounts
             string dates = words[0];
             string months = words[1];
             string years = words[2];
-            int getyears = Convert.ToInt32(years);
+            // January to March belong to the financial year that began the April before.
+            int getyears = Convert.ToInt32(years) - (Convert.ToInt32(months) < 4 ? 1 : 0);
             int getyears1 = getyears + 1;
             string getyears2 = Convert.ToString(getyears1);
-            string getyears3 = years + "-" + getyears2;
+            string getyears3 = getyears + "-" + getyears2;
 
             string getMGyear = db.MinorGroupMasters.Max(c => c.FinancialYear);
 
             int result;
             if (getMGyear == getyears3)
             {
+                // The summary rows are kept only when the procedure stores the voucher too.
+                var transaction = db.Database.BeginTransaction();
                 try
                 {
                     if (paymentdata.ChequeNumber == null)
@@ -191,11 +194,13 @@ namespace BILLING.API.Modules.Accounts
                         }
                     }
 
+                    transaction.Commit();
                     result = 1;
                 }
                 catch
                 (Exception ex)
                 {
+                    transaction.Rollback();
                     throw ex;
                 }
             }
@@ -215,16 +220,19 @@ namespace BILLING.API.Modules.Accounts
             string date = words[0];
             string month = words[1];
             string year = words[2];
-            int getyear = Convert.ToInt32(year);
+            // January to March belong to the financial year that began the April before.
+            int getyear = Convert.ToInt32(year) - (Convert.ToInt32(month) < 4 ? 1 : 0);
             int getyear1 = getyear + 1;
             string getyear2 = Convert.ToString(getyear1);
-            string getyear3 = year + "-" + getyear2;
+            string getyear3 = getyear + "-" + getyear2;
 
             string getMGyear = db.MinorGroupMasters.Max(c => c.FinancialYear);          
 
             int result;
             if (getMGyear == getyear3)
             {
+                // The summary rows are kept only when the procedure stores the voucher too.
+                var transaction = db.Database.BeginTransaction();
                 try
                 {
                     if (receiptdata.ChequeNumber == null)
@@ -381,10 +389,12 @@ namespace BILLING.API.Modules.Accounts
                             }
                         }
                     }
+                    transaction.Commit();
                 }
                 catch
                 (Exception ex)
                 {
+                    transaction.Rollback();
                     throw ex;
                 }
                 result = 1;
@@ -420,6 +430,10 @@ namespace BILLING.API.Modules.Accounts
             var query = db.Emp_BasicInformation_Details
                              .Where(c => c.EmpUniqueId == id)
                              .FirstOrDefault();
+            if (query == null)
+            {
+                return NotFound();
+            }
 
             return Ok(query.MinorGroupCode);
         }
@@ -447,6 +461,15 @@ namespace BILLING.API.Modules.Accounts
                              .Select(c => c.MinorGroupCode).FirstOrDefault();
 
             return query;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -366,5 +366,13 @@ namespace BILLING.API.Modules.Accounts
         }
         #endregion
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

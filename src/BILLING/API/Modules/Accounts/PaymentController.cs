@@ -267,7 +267,7 @@ namespace BILLING.API.Modules.Accounts
                                 cmd.Parameters.AddWithValue("@ChequeNumber", paymentdata.ChequeNumber);
                                 cmd.Parameters.AddWithValue("@DDNumber", paymentdata.DDNumber);
                                 cmd.Parameters.AddWithValue("@Narration", paymentdata.Narration);
-                                cmd.Parameters.AddWithValue("@BranchId", 1);
+                                cmd.Parameters.AddWithValue("@BranchId", paymentdata.BranchId);
                                 cmd.Parameters.AddWithValue("@CreatedOn", DateTime.Now);
                                 cmd.Parameters.AddWithValue("@TransDate", TransDate);
 
@@ -310,7 +310,7 @@ namespace BILLING.API.Modules.Accounts
                                 cmd.Parameters.AddWithValue("@ChequeNumber", paymentdata.ChequeNumber);
                                 cmd.Parameters.AddWithValue("@DDNumber", paymentdata.DDNumber);
                                 cmd.Parameters.AddWithValue("@Narration", paymentdata.Narration);
-                                cmd.Parameters.AddWithValue("@BranchId", 1);
+                                cmd.Parameters.AddWithValue("@BranchId", paymentdata.BranchId);
                                 cmd.Parameters.AddWithValue("@CreatedOn", DateTime.Now);
                                 cmd.Parameters.AddWithValue("@TransDate", TransDate);
 
@@ -429,7 +429,7 @@ namespace BILLING.API.Modules.Accounts
             public string DDNumber { get; set; }
             public string Narration { get; set; }
             public string BranchId { get; set; }
-            public int DebitAmount { get; set; }
+            public decimal DebitAmount { get; set; }
             public string address { get; set; }
             public string areapin { get; set; }
             public string mobnum { get; set; }
@@ -455,6 +455,10 @@ namespace BILLING.API.Modules.Accounts
             try
             {
                 var data = db.PaymentCreditDetails.Where(c => c.PaymentNumber == data1.PaymentNumber).FirstOrDefault();
+                if (data == null)
+                {
+                    return NotFound();
+                }
 
                 data.address = data1.address;
                 data.adharnum = data1.adharnum;
@@ -532,6 +536,15 @@ namespace BILLING.API.Modules.Accounts
             }
             finally
             { }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
         }
         #endregion
     }

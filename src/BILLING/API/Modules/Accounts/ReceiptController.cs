@@ -203,7 +203,7 @@ namespace BILLING.API.Modules.Accounts
                             cmd.Parameters.AddWithValue("@ChequeNumber", receiptdata.ChequeNumber);
                             cmd.Parameters.AddWithValue("@DDNumber", receiptdata.DDNumber);
                             cmd.Parameters.AddWithValue("@Narration", receiptdata.Narration);
-                            cmd.Parameters.AddWithValue("@BranchId", 1);
+                            cmd.Parameters.AddWithValue("@BranchId", receiptdata.BranchId);
                             cmd.Parameters.AddWithValue("@CreatedOn", DateTime.Now);
                             cmd.Parameters.AddWithValue("@TransDate", TransDate);
                             cmd.Parameters.AddWithValue("@address", receiptdata.address);
@@ -243,7 +243,7 @@ namespace BILLING.API.Modules.Accounts
                             cmd.Parameters.AddWithValue("@ChequeNumber", receiptdata.ChequeNumber);
                             cmd.Parameters.AddWithValue("@DDNumber", receiptdata.DDNumber);
                             cmd.Parameters.AddWithValue("@Narration", receiptdata.Narration);
-                            cmd.Parameters.AddWithValue("@BranchId", 1);
+                            cmd.Parameters.AddWithValue("@BranchId", receiptdata.BranchId);
                             cmd.Parameters.AddWithValue("@CreatedOn", DateTime.Now);
                             cmd.Parameters.AddWithValue("@TransDate", TransDate);
                             cmd.Parameters.AddWithValue("@address", receiptdata.address);
@@ -423,7 +423,7 @@ namespace BILLING.API.Modules.Accounts
             public string adharnum { get; set; }
             public string name { get; set; }
             public string email { get; set; }
-            public int CreditAmount { get; set; }
+            public decimal CreditAmount { get; set; }
             public string Ename { get; set; }
             public string Ereason { get; set; }
             public DateTime CreatedOn { get; set; }
