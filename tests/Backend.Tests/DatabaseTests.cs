@@ -35,7 +35,7 @@ public class DatabaseTests
     }
 
     [Fact]
-    public async Task AttendanceReportPairsEveryRowOfTheGradeWithTheStudentsRowsInRange()
+    public async Task AttendanceReportListsTheGradesStudentsRowsInRangeOnce()
     {
         var grade = "G" + Backend.Unique();
         foreach (var date in new[] { "2024-06-03", "2024-06-10", "2024-07-20" })
@@ -47,7 +47,7 @@ public class DatabaseTests
 
         Assert.Equal(200, status);
         var rows = Backend.Json(body).AsArray();
-        Assert.Equal(6, rows.Count);
+        Assert.Equal(2, rows.Count);
         Assert.All(rows, r => Assert.StartsWith("2024-06-", (string)r["date"]));
     }
 

@@ -65,17 +65,17 @@ public class ReportTests
         await Posted("api/Receipt/PostReceipt", Receipt(n));
         await Posted("api/Payment/PostPaymentData", Payment(n));
 
-        await Posted("api/Receipt/PutReceipt", new { ReceiptNumber = n, ReceiptDate = "07-06-2024", CreditAmount = 450, CredToAccountId = $"{Transport}", Ereason = "typo" }, "\"success\"");
-        await Posted("api/Payment/PutPayment", new { PaymentNumber = n, PaymentDate = "08-06-2024", DebitAmount = 90, CredToAccountId = $"{Cash}", areapin = "560001", adharnum = "A1", Ereason = "typo" }, "\"success\"");
+        await Posted("api/Receipt/PutReceipt", new { ReceiptNumber = n, ReceiptDate = "07-06-2024", CreditAmount = 450.5m, CredToAccountId = $"{Transport}", Ereason = "typo" }, "\"success\"");
+        await Posted("api/Payment/PutPayment", new { PaymentNumber = n, PaymentDate = "08-06-2024", DebitAmount = 90.25m, CredToAccountId = $"{Cash}", areapin = "560001", adharnum = "A1", Ereason = "typo" }, "\"success\"");
 
-        Assert.Contains("2201-1-3:Transportation:450.00:07-06-2024", await Row("ReceiptCreditDetail", "ReceiptNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "ReceiptDate"));
-        Assert.Equal(new object[] { "1001-A-001:450.00:07-06-2024" }, await Row("ReceiptDebitDetail", "ReceiptNumber", n, "DebitByAccountId", "DebitAmount", "ReceiptDate"));
-        var credit = "Credit:2201-1-3:Transportation:450.00:2024-06-07 00:00:00";
-        Assert.Equal(new object[] { "Debit:1001-A-001:Cash:450.00:2024-06-07 00:00:00", credit, credit,
-            "Debit:2201-1-3:Transportation:90.00:2024-06-08 00:00:00", "Credit:1001-A-001:Cash:90.00:2024-06-08 00:00:00" }, await Summary(n));
-        Assert.Equal(new object[] { "1001-A-001:Cash:90.00:560001:A1:08-06-2024" }, await Row("PaymentCreditDetail", "PaymentNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "areapin", "adharnum", "PaymentDate"));
-        Assert.Equal(new object[] { "2201-1-3:90.00:560001:A1:08-06-2024" }, await Row("PaymentDebitDetail", "PaymentNumber", n, "DebitByAccountId", "DebitAmount", "areapin", "adharnum", "PaymentDate"));
-        Assert.Equal(new object[] { "Receipt:450:typo", "Payment:90:typo" }, await Row("tbl_RecPayEditDetails", "VoucherNumber", n, "VoucherType", "ChangedAmt", "Ereason"));
+        Assert.Contains("2201-1-3:Transportation:450.50:07-06-2024", await Row("ReceiptCreditDetail", "ReceiptNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "ReceiptDate"));
+        Assert.Equal(new object[] { "1001-A-001:450.50:07-06-2024" }, await Row("ReceiptDebitDetail", "ReceiptNumber", n, "DebitByAccountId", "DebitAmount", "ReceiptDate"));
+        var credit = "Credit:2201-1-3:Transportation:450.50:2024-06-07 00:00:00";
+        Assert.Equal(new object[] { "Debit:1001-A-001:Cash:450.50:2024-06-07 00:00:00", credit, credit,
+            "Debit:2201-1-3:Transportation:90.25:2024-06-08 00:00:00", "Credit:1001-A-001:Cash:90.25:2024-06-08 00:00:00" }, await Summary(n));
+        Assert.Equal(new object[] { "1001-A-001:Cash:90.25:560001:A1:08-06-2024" }, await Row("PaymentCreditDetail", "PaymentNumber", n, "CreditToAccountId", "CreditToAccountName", "CreditAmount", "areapin", "adharnum", "PaymentDate"));
+        Assert.Equal(new object[] { "2201-1-3:90.25:560001:A1:08-06-2024" }, await Row("PaymentDebitDetail", "PaymentNumber", n, "DebitByAccountId", "DebitAmount", "areapin", "adharnum", "PaymentDate"));
+        Assert.Equal(new object[] { "Receipt:450.5:typo", "Payment:90.25:typo" }, await Row("tbl_RecPayEditDetails", "VoucherNumber", n, "VoucherType", "ChangedAmt", "Ereason"));
     }
 
     [Fact]
@@ -100,6 +100,12 @@ public class ReportTests
 
         Assert.Equal(new object[] { "Debit:1001-A-001:Cash:300.00:2024-06-05 00:00:00", "Credit:2201-1-1:Tuition Fee:300.00:2024-06-05 00:00:00" }, await Summary(n));
         Assert.Equal(new object[] { "Debit:2201-1-3:Transportation:60.00:2024-06-05 00:00:00", "Credit:1001-1-002:Bank:60.00:2024-06-05 00:00:00" }, await Summary(p));
+
+        // A later line whose date cannot be read: the lines before it are not kept either.
+        var (rb, pb) = (U(), U());
+        Assert.Equal(500, (await Backend.Post("api/AallPandR/PostReceiptpandl", new { CreditList = Lines("Credit", rb, Tuition, 300, "Receipt", "31-02-2024"), DebitList = Lines("Debit", rb, Cash, 300, "Receipt") })).Status);
+        Assert.Equal(500, (await Backend.Post("api/AallPandR/PostPaymentpandl", new { PaymentCreditList = Lines("Credit", pb, Bank, 60, "Payment", "31-02-2024"), PaymentDebitList = Lines("Debit", pb, Transport, 60, "Payment") })).Status);
+        Assert.Empty((await Summary(rb)).Concat(await Summary(pb)));
     }
 
     [Fact]
@@ -161,16 +167,18 @@ public class ReportTests
         await Q("insert into \"tbl_OBCB\" (\"AccountID\", \"OpeningBalance\", \"ClosingBalance\", \"FinancialYear\", \"Status\") values ($1, 1000, 7, $2, true) returning 1", code, "FY" + y);
         await Voucher("Receipt", U(), "10-06-2024", y, Cash, 300);
         await Voucher("Payment", U(), "15-06-2024", Bank, y, 100);
+        await Voucher("Payment", U(), "16-06-2024", Bank, y, 500);
         await Voucher("Receipt", U(), "20-06-2024", y, Cash, 50);
         await Voucher("Contra", U(), "12-06-2024", y, Bank, 30);
         async Task<decimal> Balance(string report, string from, string to) =>
             (decimal)(await Read($"api/Report/{report}", new { financialyr = fy, fromdate = from, todate = to })).AsArray().Single(b => (string)b["AccountID"] == code)["OpeningBalance"];
 
-        // Payments are still null on the 14th: the stored opening stays.
-        Assert.Equal(1000m, await Balance("GetOpeningBalance", "15-06-2024", "30-06-2024"));
-        Assert.Equal(1250m, await Balance("GetOpeningBalance", "21-06-2024", "30-06-2024"));
-        Assert.Equal(1170m, await Balance("GetClosingBalance", "10-06-2024", "15-06-2024"));
-        Assert.Equal(920m, await Balance("GetClosingBalance", "11-06-2024", "20-06-2024"));
+        // Every day before the range counts: receipts add, payments and contra credits to the account take away.
+        Assert.Equal(1000m + 300 - 30, await Balance("GetOpeningBalance", "15-06-2024", "30-06-2024"));
+        Assert.Equal(1000m + 350 - 600 - 30, await Balance("GetOpeningBalance", "21-06-2024", "30-06-2024"));
+        // The closing balance counts every day up to the range end: the next day's opening.
+        Assert.Equal(1000m + 300 - 100 - 30, await Balance("GetClosingBalance", "10-06-2024", "15-06-2024"));
+        Assert.Equal(1000m + 350 - 600 - 30, await Balance("GetClosingBalance", "11-06-2024", "20-06-2024"));
 
         var year = (await Read($"api/Report/getObCb/{fy}")).AsArray().Single();
         Assert.Equal($"{code}:FY{y}:1000.00:7.00", $"{year["AccountID"]}:{year["FinancialYear"]}:{year["OpeningBalance"]}:{year["ClosingBalance"]}");
@@ -183,12 +191,20 @@ public class ReportTests
         await Voucher("Receipt", U(), "01-06-2024", x, Cash, 10);
         await Voucher("Receipt", U(), "30-06-2024", x, Cash, 20, branch: 2);
         await Voucher("Receipt", U(), "01-07-2024", x, Cash, 40);
+        await Voucher("Receipt", U(), "20-05-2024", x, Cash, 7);
         await Voucher("Payment", U(), "15-06-2024", Bank, x, 5);
-        async Task<string[]> Ledger(int branch) => (await Read("api/Report/PostLedgerData", new { FromDate = "01-06-2024", ToDate = "30-06-2024", subgroupid = $"{x}", branchId = branch }))
+        // One credit to the account met by two debit lines: each line shows its own amount.
+        var m = U();
+        await Posted("api/Receipt/PostReceipt", new { ReceiptDate = "10-06-2024", BranchId = 1, CreditList = Lines("Credit", m, x, 30, "Receipt", "10-06-2024"),
+            DebitList = Lines("Debit", m, Cash, 20, "Receipt", "10-06-2024").Concat(Lines("Debit", m, Bank, 10, "Receipt", "10-06-2024")).ToArray() });
+        async Task<string[]> Ledger(int branch) => (await Read("api/Report/PostLedgerData", new { FromDate = "15-05-2024", ToDate = "30-06-2024", subgroupid = $"{x}", branchId = branch }))
             .AsArray().Select(l => $"{l["Date"]}:{l["DrCrAccount"]}:{l["DebitAmount"]}:{l["CreditAmount"]}").ToArray();
 
-        Assert.Equal(new[] { "01-06-2024:Cash:10.00:", "15-06-2024:Bank::5.00", "30-06-2024:Cash:20.00:" }, await Ledger(27));
-        Assert.Equal(new[] { "01-06-2024:Cash:10.00:", "15-06-2024:Bank::5.00" }, await Ledger(1));
+        // In date order across months; the two lines of one day in either order.
+        var all = await Ledger(27);
+        Assert.Equal(new[] { "20-05-2024", "01-06-2024", "10-06-2024", "10-06-2024", "15-06-2024", "30-06-2024" }, all.Select(l => l[..10]));
+        Assert.Equal(new[] { "01-06-2024:Cash:10.00:", "10-06-2024:Bank:10.00:", "10-06-2024:Cash:20.00:", "15-06-2024:Bank::5.00", "20-05-2024:Cash:7.00:", "30-06-2024:Cash:20.00:" }, all.Order());
+        Assert.Equal(new[] { "20-05-2024", "01-06-2024", "10-06-2024", "10-06-2024", "15-06-2024" }, (await Ledger(1)).Select(l => l[..10]));
     }
 
     [Fact]
@@ -202,6 +218,9 @@ public class ReportTests
         await Posted("api/Payment/PostPaymentData", Payment(U(), before));
         await Voucher("Contra", U(), before, Cash, Bank, 40);
 
+        // A receipt line without an amount counts as nothing.
+        await Voucher("Receipt", U(), before, Tuition, Cash, null);
+        await Voucher("Receipt", U(), before, Tuition, Bank, null);
         Assert.Equal(cash + 500, await Num(cashBook + day));
         Assert.Equal(cashBefore, await Num(cashBook + before));
         Assert.Equal(bank - 250 + 40, await BankBook());
@@ -212,7 +231,7 @@ public class ReportTests
         Assert.Equal(70m, await Num($"{ledger}{day},{z}"));
         Assert.Equal(0m, await Num($"{ledger}{before},{z}"));
         await Voucher("Receipt", U(), before, Tuition, z, null);
-        Assert.Null(await Num($"{ledger}{day},{z}"));
+        Assert.Equal(70m, await Num($"{ledger}{day},{z}"));
     }
 
     [Fact]
@@ -235,14 +254,14 @@ public class ReportTests
     public async Task BankReconciliationTakesBothEndsAndLateCheques()
     {
         var (k, _) = await Account();
-        var (r, p) = (new[] { U(), U(), U() }, new[] { U(), U(), U() });
-        var dates = new[] { "01-06-2024", "30-06-2024", "01-07-2024" };
-        for (var i = 0; i < 3; i++)
+        var (r, p) = (new[] { U(), U(), U(), U() }, new[] { U(), U(), U(), U() });
+        var dates = new[] { "01-06-2024", "30-06-2024", "01-07-2024", "15-06-2024" };
+        for (var i = 0; i < 4; i++)
         {
             await Voucher("Receipt", r[i], dates[i], Tuition, k, 10);
             await Voucher("Payment", p[i], dates[i], k, Transport, 10);
         }
-        // Realised after the range end: the first; on it: the second.
+        // Realised after the range end: the first; on it: the second; not yet: the fourth.
         foreach (var (table, type, n) in new[] { ("ReceiptCredit", "Receipt", r), ("PaymentDebit", "Payment", p) })
         {
             await Q($"update \"{table}Detail\" set \"RealisationDate\" = case \"{type}Number\" when $1 then '01-07-2024' else '30-06-2024' end where \"{type}Number\" in ($1, $2)", n[0], n[1]);
@@ -251,9 +270,9 @@ public class ReportTests
             (await Read($"api/ReportOne/{name}/", new Dictionary<string, string> { ["BankId"] = $"{k}", [$"BankReconcil{type}FDate"] = "01-06-2024", [$"BankReconcil{type}TDate"] = "30-06-2024" }))
             .AsArray().Select(d => (int)d[type + "Number"]).Order().ToArray();
 
-        Assert.Equal(r[..2], await Report("PostBankReconcilReceipts", "Receipt"));
-        Assert.Equal(r[..1], await Report("PostReconcilUnCreditedCheques", "Receipt"));
-        Assert.Equal(p[..2], await Report("PostBankReconcilPayments", "Payment"));
-        Assert.Equal(p[..1], await Report("PostReconcilUnPayedCheques", "Payment"));
+        Assert.Equal(new[] { r[0], r[1], r[3] }, await Report("PostBankReconcilReceipts", "Receipt"));
+        Assert.Equal(new[] { r[0], r[3] }, await Report("PostReconcilUnCreditedCheques", "Receipt"));
+        Assert.Equal(new[] { p[0], p[1], p[3] }, await Report("PostBankReconcilPayments", "Payment"));
+        Assert.Equal(new[] { p[0], p[3] }, await Report("PostReconcilUnPayedCheques", "Payment"));
     }
 }

@@ -47,6 +47,15 @@ namespace BILLING.API.Modules.Accounts
 
             return Ok(query);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 
 }

@@ -65,9 +65,9 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList i = new LedgerList();
                                 i.Date = ritem.ReceiptDate;
                                 i.DrCrAccount = f.DebitByAccountName;                              
-                                // The amount comes from the credit row itself, so a receipt with
-                                // several debit rows repeats the same amount on each line.
-                                i.DebitAmount = ritem.CreditAmount;
+                                // The amount is the credit row's own, or each debit row's when
+                                // several debit rows meet the credit.
+                                i.DebitAmount = q.Count > 1 ? f.DebitAmount : ritem.CreditAmount;
                                 i.VoucherType = ritem.VoucherType;
                                 ledgerlist.Add(i);
                             }
@@ -88,7 +88,7 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList i = new LedgerList();
                                 i.Date = rritem.ReceiptDate;
                                 i.DrCrAccount = cz.CreditToAccountName;                                
-                                i.CreditAmount = cz.CreditAmount;
+                                i.CreditAmount = fy.Count > 1 ? cz.CreditAmount : rritem.DebitAmount;
                                 i.VoucherType = rritem.VoucherType;
                                 ledgerlist.Add(i);
 
@@ -96,8 +96,8 @@ namespace BILLING.API.Modules.Accounts
                         }
                     }
 
-                    // Payments that credit this account appear as debit lines. Unlike receipts,
-                    // the amount comes from each matching debit row.
+                    // Payments that credit this account appear as debit lines, with the same rule
+                    // for the amount as receipts.
                     foreach (PaymentCreditDetail pitem in ledgerpaymentscrdetail)
                     {
                         var dateeee = DateTime.Parse(pitem.PaymentDate, CultureInfo.CreateSpecificCulture("en-IN"));
@@ -110,15 +110,15 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList rr = new LedgerList();
                                 rr.Date = pitem.PaymentDate;
                                 rr.DrCrAccount = pr.DebitByAccountName;                               
-                                rr.DebitAmount = pr.DebitAmount;
+                                rr.DebitAmount = ec.Count > 1 ? pr.DebitAmount : pitem.CreditAmount;
                                 rr.VoucherType = pitem.VoucherType;
                                 ledgerlist.Add(rr);
                             }
                         }
                     }
 
-                    // Payments debited to this account appear as credit lines, with amounts from
-                    // the matching credit rows.
+                    // Payments debited to this account appear as credit lines, named after the
+                    // credit rows of the same payment.
                     foreach (PaymentDebitDetail ppitem in ledgerpaymentsdrdetail)
                     {
                         var dateeee = DateTime.Parse(ppitem.PaymentDate, CultureInfo.CreateSpecificCulture("en-IN"));
@@ -131,15 +131,15 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList csv = new LedgerList();
                                 csv.Date = ppitem.PaymentDate;
                                 csv.DrCrAccount = cla.CreditToAccountName;                                
-                                csv.CreditAmount = cla.CreditAmount;
+                                csv.CreditAmount = ef.Count > 1 ? cla.CreditAmount : ppitem.DebitAmount;
                                 csv.VoucherType = ppitem.VoucherType;
                                 ledgerlist.Add(csv);
                             }
                         }
                     }
                     // Sorting runs once after all four passes so receipt and payment lines are
-                    // interleaved. The sort key is the Date text as stored, not a parsed date.
-                    ledgerlist.Sort((x, y) => x.Date.CompareTo(y.Date));
+                    // interleaved. The sort key is the Date text read day first, as a date.
+                    ledgerlist.Sort((x, y) => DateTime.Parse(x.Date, CultureInfo.CreateSpecificCulture("en-IN")).CompareTo(DateTime.Parse(y.Date, CultureInfo.CreateSpecificCulture("en-IN"))));
                 });
             }
             else
@@ -166,7 +166,7 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList i = new LedgerList();
                                 i.Date = ritem.ReceiptDate;
                                 i.DrCrAccount = f.DebitByAccountName;
-                                i.DebitAmount = ritem.CreditAmount;
+                                i.DebitAmount = q.Count > 1 ? f.DebitAmount : ritem.CreditAmount;
                                 i.VoucherType = ritem.VoucherType;
                                 ledgerlist.Add(i);
                             }
@@ -185,7 +185,7 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList i = new LedgerList();
                                 i.Date = rritem.ReceiptDate;
                                 i.DrCrAccount = cz.CreditToAccountName;
-                                i.CreditAmount = cz.CreditAmount;
+                                i.CreditAmount = fy.Count > 1 ? cz.CreditAmount : rritem.DebitAmount;
                                 i.VoucherType = rritem.VoucherType;
                                 ledgerlist.Add(i);
 
@@ -208,7 +208,7 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList rr = new LedgerList();
                                 rr.Date = pitem.PaymentDate;
                                 rr.DrCrAccount = pr.DebitByAccountName;
-                                rr.DebitAmount = pr.DebitAmount;
+                                rr.DebitAmount = ec.Count > 1 ? pr.DebitAmount : pitem.CreditAmount;
                                 rr.VoucherType = pitem.VoucherType;
                                 ledgerlist.Add(rr);
                             }
@@ -227,13 +227,13 @@ namespace BILLING.API.Modules.Accounts
                                 LedgerList csv = new LedgerList();
                                 csv.Date = ppitem.PaymentDate;
                                 csv.DrCrAccount = cla.CreditToAccountName;
-                                csv.CreditAmount = cla.CreditAmount;
+                                csv.CreditAmount = ef.Count > 1 ? cla.CreditAmount : ppitem.DebitAmount;
                                 csv.VoucherType = ppitem.VoucherType;
                                 ledgerlist.Add(csv);
                             }
                         }
                     }
-                    ledgerlist.Sort((x, y) => x.Date.CompareTo(y.Date));
+                    ledgerlist.Sort((x, y) => DateTime.Parse(x.Date, CultureInfo.CreateSpecificCulture("en-IN")).CompareTo(DateTime.Parse(y.Date, CultureInfo.CreateSpecificCulture("en-IN"))));
                 });
             }
             // An unknown group, or no voucher in range, returns an empty list rather than an

@@ -35,10 +35,8 @@ namespace BILLING.API.Modules.Accounts {
                     // The comparison is strict, so entries dated on the cut-off day itself are
                     // left out of the opening balance.
                     if (Receiptdate < fdate) {
-                        // This is lifted decimal addition. A single null DebitAmount makes the
-                        // running total null, and it stays null for every later row. A null here
-                        // makes the final balance null.
-                        obbanktotalrec = obbanktotalrec + item.DebitAmount;
+                        // A row without an amount adds nothing, so the running total stays a number.
+                        obbanktotalrec = obbanktotalrec + (item.DebitAmount ?? 0);
                     }
 
                 }
@@ -56,10 +54,9 @@ namespace BILLING.API.Modules.Accounts {
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
                         caaa = obbanktotalpay;
-                        cddd = item.CreditAmount;
+                        cddd = item.CreditAmount ?? 0;
                         decimal? calculatedVal;
-                        // This is the same null rule as the lifted +, written out: a null on
-                        // either side gives a null total.
+                        // As in the receipt sum, a row without an amount adds nothing.
                         if (caaa.HasValue && cddd.HasValue) {
                             calculatedVal = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
                         } else {
@@ -88,7 +85,7 @@ namespace BILLING.API.Modules.Accounts {
                     // rows are never counted.
                     if (contradate < fdate) {
                         aaa = obbanktotalcon;
-                        bbb = item.CreditAmount;
+                        bbb = item.CreditAmount ?? 0;
                         decimal? calculatedVal;
                         if (aaa.HasValue && bbb.HasValue) {
                             calculatedVal = aaa.GetValueOrDefault() + bbb.GetValueOrDefault();
@@ -114,9 +111,8 @@ namespace BILLING.API.Modules.Accounts {
                     CashbookPayment cbr = new CashbookPayment();
                     DateTime? contradate = item.ContraEntryDate;
                     if (contradate < fdate) {
-                        // A null DebitAmount turns the running total null, the same as the receipt
-                        // sum.
-                        decimal? calculatedValcon = obbanktotalconrec + item.DebitAmount;
+                        // A row without an amount adds nothing, the same as the receipt sum.
+                        decimal? calculatedValcon = obbanktotalconrec + (item.DebitAmount ?? 0);
                         obbanktotalconrec = calculatedValcon;
                     }
 
@@ -131,8 +127,8 @@ namespace BILLING.API.Modules.Accounts {
                 decimal? cee;
 
                 // Bank opening balance = receipts - payments - contra credits + contra debits. For
-                // example, 1000 - 300 - 200 + 50 = 550. If any of the four totals is null, the
-                // result is null.
+                // example, 1000 - 300 - 200 + 50 = 550. Rows without an amount add nothing, so no
+                // total is null.
                 cssb = obbanktotalrec;
                 caww = obbanktotalpay;
                 decimal? calculatedValasp;
@@ -191,7 +187,7 @@ namespace BILLING.API.Modules.Accounts {
 
                     DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (Receiptdate < fdate) {
-                        obcashtotalrec = obcashtotalrec + item.DebitAmount;
+                        obcashtotalrec = obcashtotalrec + (item.DebitAmount ?? 0);
                     }
 
                 }
@@ -205,7 +201,7 @@ namespace BILLING.API.Modules.Accounts {
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
                         cddd = obcashtotalpay;
-                        caaa = item.CreditAmount;
+                        caaa = item.CreditAmount ?? 0;
                         decimal? calculatedValas;
                         if (cddd.HasValue && caaa.HasValue) {
                             calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
@@ -232,7 +228,7 @@ namespace BILLING.API.Modules.Accounts {
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
                         cddd = obcashtotalpaydeb;
-                        caaa = item.DebitAmount;
+                        caaa = item.DebitAmount ?? 0;
                         decimal? calculatedValasp;
                         if (cddd.HasValue && caaa.HasValue) {
                             calculatedValasp = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
@@ -252,7 +248,7 @@ namespace BILLING.API.Modules.Accounts {
                 decimal? caww;
                 decimal? cee;
                 // Cash opening balance = receipts - payment credits + payment debits. For example,
-                // 800 - 500 + 100 = 400. It is null if any total is null.
+                // 800 - 500 + 100 = 400. A row without an amount adds nothing.
                 caww = obcashtotalrec;
                 caqq = obcashtotalpay;
                 decimal? calculatedVale;
@@ -311,7 +307,7 @@ namespace BILLING.API.Modules.Accounts {
                     // Strictly earlier than the cut-off date, the same as the book reports.
                     if (Receiptdate < fdate) {
                         caaa = obcashtotalrec;
-                        cddd = item.DebitAmount;
+                        cddd = item.DebitAmount ?? 0;
                         decimal? calculatedValass;
                         if (caaa.HasValue && cddd.HasValue) {
                             calculatedValass = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
@@ -332,7 +328,7 @@ namespace BILLING.API.Modules.Accounts {
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
                         cddd = obcashtotalpay;
-                        caaa = item.CreditAmount;
+                        caaa = item.CreditAmount ?? 0;
                         decimal? calculatedValas;
                         if (cddd.HasValue && caaa.HasValue) {
                             calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
@@ -348,8 +344,8 @@ namespace BILLING.API.Modules.Accounts {
 
                 #endregion
                 // Ledger opening balance = receipts - payments. For example, 1200 - 700 = 500.
-                // Contra entries and payment debits play no part here, and a null total on either
-                // side gives null.
+                // Contra entries and payment debits play no part here, and a row without an amount
+                // adds nothing.
                 cddd = obcashtotalrec;
                 caaa = obcashtotalpay;
                 decimal? onevalue;

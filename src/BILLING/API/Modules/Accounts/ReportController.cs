@@ -36,23 +36,25 @@ namespace BILLING.API.Modules.Accounts
                 var debitTorec = db.tbl_AllReceiptsAndPayments.Where(c => c.TransDate <= fDate && c.AccountId == item.AccountID && c.VoucherType == "Receipt").Select(c => c.Amount).Sum();
                 var creditTorec = db.tbl_AllReceiptsAndPayments.Where(c => c.TransDate <= fDate && c.AccountId == item.AccountID && c.VoucherType == "Payment").Select(c => c.Amount).Sum();
 
-                var debitTocon = db.ContraEntryCreditDetails.Where(c => c.ContraEntryDate >= d1 && c.ContraEntryDate <= fDate && c.CreditToAccountId == accId.ToString()).Select(c => c.CreditAmount).Sum();
-                var creditTocon = db.ContraEntryDebitDetails.Where(c => c.ContraEntryDate >= d1 && c.ContraEntryDate <= fDate && c.DebitByAccountId == accId.ToString()).Select(c => c.DebitAmount).Sum();
+                var debitTocon = db.ContraEntryCreditDetails.Where(c => c.ContraEntryDate <= fDate && c.CreditToAccountId == accId.ToString()).Select(c => c.CreditAmount).Sum();
+                var creditTocon = db.ContraEntryDebitDetails.Where(c => c.ContraEntryDate <= fDate && c.DebitByAccountId == accId.ToString()).Select(c => c.DebitAmount).Sum();
                 decimal? obps = 0;
                 decimal? contrabp = 0;
 
-                // A comparison involving null is false, so a null receipt total falls to the else
-                // branch. There the subtraction gives null, and the account keeps its stored
-                // opening balance unchanged.
+                // A side with no entries counts as zero, so the other side still counts.
+                if (debitTorec == null)
+                    debitTorec = 0;
+                if (creditTorec == null)
+                    creditTorec = 0;
                 if (debitTorec >= creditTorec)
                 {
                     obps = debitTorec - creditTorec;
                 }
                 else
                 {
-                    // Both branches make obps the absolute difference. Receipts of 200 against
-                    // payments of 500 give 300, not -300.
-                    obps = creditTorec - debitTorec;
+                    // Payments beyond the receipts lower the balance: receipts of 200 against
+                    // payments of 500 give -300.
+                    obps = debitTorec - creditTorec;
                 }
                 // contrabp is set only when both contra totals exist. The branches below handle a
                 // single missing side with the one available total.
@@ -63,14 +65,14 @@ namespace BILLING.API.Modules.Accounts
 
                 if (obps != null)
                 {
-                    // Contra credits to the account raise its opening balance and contra debits
-                    // lower it.
+                    // Contra credits to the account lower its opening balance and contra debits
+                    // raise it, as in the closing balance.
                     if (debitTocon != null && creditTocon == null)
-                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps + debitTocon, Id = item.Id }; tblobcb.Add(obcbx); }
+                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps - debitTocon, Id = item.Id }; tblobcb.Add(obcbx); }
                     else if (debitTocon == null && creditTocon != null)
-                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps - creditTocon, Id = item.Id }; tblobcb.Add(obcbx); }
+                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps + creditTocon, Id = item.Id }; tblobcb.Add(obcbx); }
                     else if (debitTocon != null && creditTocon != null)
-                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps + contrabp, Id = item.Id }; tblobcb.Add(obcbx); }
+                    { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps - contrabp, Id = item.Id }; tblobcb.Add(obcbx); }
                     else
                     { var obcbx = new tbl_OBCB { AccountID = item.AccountID, AccountName = item.AccountName, OpeningBalance = item.OpeningBalance + obps, Id = item.Id }; tblobcb.Add(obcbx); }
 
@@ -96,13 +98,13 @@ namespace BILLING.API.Modules.Accounts
             foreach (var item in obcb)
             {
                 var accId = GetDebitToMinorGroupName(item.AccountID);
-                // Unlike the opening calculation, the closing calculation covers only transactions
-                // inside the requested range, with both ends included.
-                var debitTorec = db.tbl_AllReceiptsAndPayments.Where(c=> c.TransDate >= dfrom && c.TransDate <= dtto && c.AccountId == item.AccountID && c.VoucherType=="Receipt" ).Select(c => c.Amount).Sum();
-                var creditTorec = db.tbl_AllReceiptsAndPayments.Where(c => c.TransDate >= dfrom && c.TransDate <= dtto && c.AccountId == item.AccountID && c.VoucherType=="Payment" ).Select(c => c.Amount).Sum();
+                // Like the opening calculation, the closing calculation counts every transaction
+                // before the range as well as those in it, so it is the next day's opening balance.
+                var debitTorec = db.tbl_AllReceiptsAndPayments.Where(c=> c.TransDate <= dtto && c.AccountId == item.AccountID && c.VoucherType=="Receipt" ).Select(c => c.Amount).Sum();
+                var creditTorec = db.tbl_AllReceiptsAndPayments.Where(c => c.TransDate <= dtto && c.AccountId == item.AccountID && c.VoucherType=="Payment" ).Select(c => c.Amount).Sum();
                 
-                var debitTocon = db.ContraEntryCreditDetails.Where(c => c.ContraEntryDate >= dfrom && c.ContraEntryDate <= dtto && c.CreditToAccountId == accId.ToString()).Select(c => c.CreditAmount).Sum();
-                var creditTocon = db.ContraEntryDebitDetails.Where(c => c.ContraEntryDate >= dfrom && c.ContraEntryDate <= dtto && c.DebitByAccountId == accId.ToString()).Select(c => c.DebitAmount).Sum();
+                var debitTocon = db.ContraEntryCreditDetails.Where(c => c.ContraEntryDate <= dtto && c.CreditToAccountId == accId.ToString()).Select(c => c.CreditAmount).Sum();
+                var creditTocon = db.ContraEntryDebitDetails.Where(c => c.ContraEntryDate <= dtto && c.DebitByAccountId == accId.ToString()).Select(c => c.DebitAmount).Sum();
                 // Zeroing null totals means a side with no entries still lets the other side
                 // count, so obps is never null in this method.
                 if (debitTorec == null)

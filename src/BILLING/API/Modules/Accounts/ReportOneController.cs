@@ -50,8 +50,8 @@ namespace BILLING.API.Modules.Accounts
 
             await Task.Run(() =>
             {
-                // A receipt booked to the bank on several debit lines matches once per line, so
-                // the same credit detail can be added more than once.
+                // A receipt booked to the bank on several debit lines matches once per line; each
+                // credit detail is still added once.
                 foreach (var i in db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == bankcode))
                 {
                     foreach (var q in db.ReceiptCreditDetails)
@@ -65,8 +65,8 @@ namespace BILLING.API.Modules.Accounts
                             DateTime rconvertedDate = new DateTime(year, month, date);
 
 
-                            // Receipts with no realisation date are left out entirely, even though
-                            // they are not cleared either.
+                            // A receipt with no realisation date is not cleared yet, so it is listed
+                            // as uncredited too.
                             if (q.RealisationDate != null)
                             {
                                 string[] sarr1 = q.RealisationDate.Split('-');
@@ -78,13 +78,18 @@ namespace BILLING.API.Modules.Accounts
                                 // number, and realised strictly after the range end; a cheque
                                 // realised on tdate counts as cleared.
                                 if (rconvertedDate >= fdate && rconvertedDate <= tdate && q.ChequeNumber != "" &&
-                                    q.ReceiptNumber == i.ReceiptNumber && rcdate > tdate)
+                                    q.ReceiptNumber == i.ReceiptNumber && rcdate > tdate && !receiptslist.Contains(q))
                                 {
                                     receiptslist.Add(q);
 
                                 }
 
 
+                            }
+                            else if (rconvertedDate >= fdate && rconvertedDate <= tdate && q.ChequeNumber != "" &&
+                                q.ReceiptNumber == i.ReceiptNumber && !receiptslist.Contains(q))
+                            {
+                                receiptslist.Add(q);
                             }
 
                     }
@@ -124,8 +129,8 @@ namespace BILLING.API.Modules.Accounts
 
 
                         // Matching is by receipt number alone; which bank the credit side names
-                        // does not matter.
-                        if (convertedDate >= fdate && convertedDate <= tdate && q.ReceiptNumber == i.ReceiptNumber)
+                        // does not matter. A receipt on several bank lines is listed once.
+                        if (convertedDate >= fdate && convertedDate <= tdate && q.ReceiptNumber == i.ReceiptNumber && !reconcilreceiptslist.Contains(q))
                         {
                             reconcilreceiptslist.Add(q);
 
@@ -197,8 +202,8 @@ namespace BILLING.API.Modules.Accounts
                 List<tbl_Attendance> attlist = new List<tbl_Attendance>();
                 await Task.Run(() =>
                 {
-                    // Every attendance row of the grade is an outer row, so a student with n rows
-                    // in the grade has each in-range row added n times.
+                    // Every attendance row of the grade is an outer row; a student's in-range rows
+                    // are added once, however many rows the student has in the grade.
                     foreach (var i in db.tbl_Attendance.Where(c => c.Standard == sd))
                     {
                         foreach (var q in db.tbl_Attendance)
@@ -206,7 +211,7 @@ namespace BILLING.API.Modules.Accounts
                             // q.date is converted with the current culture as well; a value that
                             // cannot be read throws inside the task.
                             DateTime datetime = Convert.ToDateTime(q.date);
-                            if ((datetime >= fdate && datetime <= tdate) && q.Sid == i.Sid)
+                            if ((datetime >= fdate && datetime <= tdate) && q.Sid == i.Sid && !attlist.Contains(q))
                             {
                                 attlist.Add(q);
 
@@ -254,8 +259,8 @@ namespace BILLING.API.Modules.Accounts
                         DateTime convertedDate = new DateTime(year, month, date);
 
 
-                        // Payments with no realisation date are skipped, so they never show here
-                        // as unpaid.
+                        // A payment with no realisation date is not presented yet, so it is listed
+                        // as unpaid too.
                         if (q.RealisationDate != null)
                         {
 
@@ -275,6 +280,11 @@ namespace BILLING.API.Modules.Accounts
                             }
 
                         }
+                        else if (convertedDate >= fdate && convertedDate <= tdate && q.ChequeNumber != "" &&
+                            q.PaymentNumber == i.PaymentNumber)
+                        {
+                            paymentslist.Add(q);
+                        }
                     }
 
                 }
@@ -283,6 +293,14 @@ namespace BILLING.API.Modules.Accounts
 
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
     }
 }
