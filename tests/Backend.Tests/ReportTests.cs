@@ -204,7 +204,9 @@ public class ReportTests
         var all = await Ledger(27);
         Assert.Equal(new[] { "20-05-2024", "01-06-2024", "10-06-2024", "10-06-2024", "15-06-2024", "30-06-2024" }, all.Select(l => l[..10]));
         Assert.Equal(new[] { "01-06-2024:Cash:10.00:", "10-06-2024:Bank:10.00:", "10-06-2024:Cash:20.00:", "15-06-2024:Bank::5.00", "20-05-2024:Cash:7.00:", "30-06-2024:Cash:20.00:" }, all.Order());
-        Assert.Equal(new[] { "20-05-2024", "01-06-2024", "10-06-2024", "10-06-2024", "15-06-2024" }, (await Ledger(1)).Select(l => l[..10]));
+        var one = await Ledger(1);
+        Assert.Equal(new[] { "20-05-2024", "01-06-2024", "10-06-2024", "10-06-2024", "15-06-2024" }, one.Select(l => l[..10]));
+        Assert.Equal(all.Order().Where(l => !l.StartsWith("30-06")), one.Order());
     }
 
     [Fact]
