@@ -116,14 +116,15 @@ public class UserTests
     {
         var n = Backend.Unique();
         var id = await Register(n, 2);
-        Task<List<object>> Row() => User(id, "\"FirstName\", \"UserRole\", \"IsActive\", \"Password\", \"DateofBirth\"::date");
+        Task<List<object>> Row() => User(id, "\"FirstName\", \"UserRole\", \"IsActive\", \"DateofBirth\"::date");
 
         Assert.Equal(204, (await Backend.Put("api/AuManagement/PutA_U_Management", new { UserID = id, FirstName = "Put" + n, UserName = Name(n), UserRole = 2, IsActive = false })).Status);
-        Assert.Equal(new object[] { $"Put{n}:2:f::" }, await Row()); // the whole row is replaced, password included
+        Assert.Equal(new object[] { $"Put{n}:2:f:" }, await Row()); // the whole row is replaced, but for the password
+        Assert.Equal("\"Success\"", await ChangePassword(id, "old", "new"));
         Assert.Equal(404, (await Backend.Put("api/AuManagement/PutA_U_Management", new { UserID = int.MaxValue })).Status);
 
         Assert.Equal((200, "null"), await Backend.Post("api/Custom/PostUpdateUser", new { UserID = id, FirstName = "Upd" + n, UserRole = 5, DateofBirth = "1990-05-01T00:00:00" }));
-        Assert.Equal(new object[] { $"Upd{n}:5:f::1990-05-01" }, await Row());
+        Assert.Equal(new object[] { $"Upd{n}:5:f:1990-05-01" }, await Row());
 
         var (status, body) = await Backend.Get($"api/AuManagement/DeleteA_U_Management/{id}");
         Assert.Equal((200, "Upd" + n), (status, (string)Backend.Json(body)["FirstName"]));

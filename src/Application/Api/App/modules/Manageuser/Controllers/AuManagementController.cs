@@ -271,6 +271,11 @@ namespace Application.Api.App.modules.Manageuser.Controllers
             }
 
             db.Entry(aUManagement).State = EntityState.Modified;
+            if (aUManagement.Password == null)
+            {
+                db.Entry(aUManagement).Property(x => x.Password).IsModified = false;
+                db.Entry(aUManagement).Property(x => x.ConfirmPassword).IsModified = false;
+            }
 
             try
             {
