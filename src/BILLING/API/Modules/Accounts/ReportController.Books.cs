@@ -121,39 +121,11 @@ namespace BILLING.API.Modules.Accounts {
                 }
 
                 #endregion
-                decimal? caqq;
-                decimal? cssb;
-                decimal? caww;
-                decimal? cee;
 
                 // Bank opening balance = receipts - payments - contra credits + contra debits. For
                 // example, 1000 - 300 - 200 + 50 = 550. Rows without an amount add nothing, so no
                 // total is null.
-                cssb = obbanktotalrec;
-                caww = obbanktotalpay;
-                decimal? calculatedValasp;
-                if (cssb.HasValue && caww.HasValue) {
-                    calculatedValasp = cssb.GetValueOrDefault() - caww.GetValueOrDefault();
-                } else {
-                    calculatedValasp = default(decimal?);
-                }
-                cee = calculatedValasp;
-                caqq = obbanktotalcon;
-                decimal? calculatedValaspd;
-                if (cee.HasValue && caqq.HasValue) {
-                    calculatedValaspd = cee.GetValueOrDefault() - caqq.GetValueOrDefault();
-                } else {
-                    calculatedValaspd = default(decimal?);
-                }
-                caww = calculatedValaspd;
-                cssb = obbanktotalconrec;
-                decimal? calculatedValaspdder;
-                if (caww.HasValue && cssb.HasValue) {
-                    calculatedValaspdder = caww.GetValueOrDefault() + cssb.GetValueOrDefault();
-                } else {
-                    calculatedValaspdder = default(decimal?);
-                }
-                decimal? bankcalculatedValue = calculatedValaspdder;
+                decimal? bankcalculatedValue = obbanktotalrec - obbanktotalpay - obbanktotalcon + obbanktotalconrec;
                 // The bank total is wrapped in an anonymous object, so the JSON carries a
                 // bankcalculatedValue property. The cash endpoints return the bare number instead.
                 var calculatedValue = new { bankcalculatedValue };
@@ -243,29 +215,9 @@ namespace BILLING.API.Modules.Accounts {
                 }
 
                 #endregion
-                decimal? caqq;
-                decimal? cssb;
-                decimal? caww;
-                decimal? cee;
                 // Cash opening balance = receipts - payment credits + payment debits. For example,
                 // 800 - 500 + 100 = 400. A row without an amount adds nothing.
-                caww = obcashtotalrec;
-                caqq = obcashtotalpay;
-                decimal? calculatedVale;
-                if (caww.HasValue && caqq.HasValue) {
-                    calculatedVale = caww.GetValueOrDefault() - caqq.GetValueOrDefault();
-                } else {
-                    calculatedVale = default(decimal?);
-                }
-                cee = calculatedVale;
-                cssb = obcashtotalpaydeb;
-                decimal? calculatedValaspde;
-                if (cee.HasValue && cssb.HasValue) {
-                    calculatedValaspde = cee.GetValueOrDefault() + cssb.GetValueOrDefault();
-                } else {
-                    calculatedValaspde = default(decimal?);
-                }
-                decimal? calculatedValue = calculatedValaspde;
+                decimal? calculatedValue = obcashtotalrec - obcashtotalpay + obcashtotalpaydeb;
                 return Ok(calculatedValue);
 
             } catch (Exception e) {
@@ -346,15 +298,7 @@ namespace BILLING.API.Modules.Accounts {
                 // Ledger opening balance = receipts - payments. For example, 1200 - 700 = 500.
                 // Contra entries and payment debits play no part here, and a row without an amount
                 // adds nothing.
-                cddd = obcashtotalrec;
-                caaa = obcashtotalpay;
-                decimal? onevalue;
-                if (cddd.HasValue && caaa.HasValue) {
-                    onevalue = cddd.GetValueOrDefault() - caaa.GetValueOrDefault();
-                } else {
-                    onevalue = default(decimal?);
-                }
-                decimal? calculatedValue = onevalue;
+                decimal? calculatedValue = obcashtotalrec - obcashtotalpay;
                 return Ok(calculatedValue);
 
             } catch (Exception e) {
