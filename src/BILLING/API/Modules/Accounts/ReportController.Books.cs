@@ -15,8 +15,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayBankCashbook/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayBankCashbook(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 // The route segment may carry comma-separated values, but only the first is read
                 // here as the cut-off date. The en-IN culture reads it day first, so "05/04/2020"
@@ -143,8 +142,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayCash/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayCash(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                 // The cash book uses the fixed account code, and payment debits count toward it as
@@ -233,8 +231,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayCashforledger/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayCashforledger(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                 // The second comma-separated value must be the sub-head ID. A path with no comma
