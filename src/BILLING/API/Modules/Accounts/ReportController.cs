@@ -195,11 +195,10 @@ namespace BILLING.API.Modules.Accounts
         /// </summary>
         private int GetDebitToMinorGroupName(string creditToAccountId)
         {
-            var cid = creditToAccountId;
-            var minorGroupName = (from s in db.MinorGroupMasters
-                                  where s.MinorGroupCode == cid
-                                  select s.ID).FirstOrDefault();
-            return minorGroupName;
+            var minorGroupId = (from s in db.MinorGroupMasters
+                                where s.MinorGroupCode == creditToAccountId
+                                select s.ID).FirstOrDefault();
+            return minorGroupId;
         }
 
         [System.Web.Http.HttpGet]
