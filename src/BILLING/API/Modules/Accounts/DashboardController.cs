@@ -15,10 +15,8 @@ namespace BILLING.API.Modules.Accounts
         [Route("api/Dashboard/GetTodaysReceiptsdata/{rdate}")]
         public IHttpActionResult GetTodaysReceiptsdata(string rdate)
         {
-            string recptdate = rdate;
-
             var query = db.ReceiptCreditDetails
-                            .Where(c => c.ReceiptDate == recptdate)
+                            .Where(c => c.ReceiptDate == rdate)
                             .Select(c => c.CreditAmount).Sum();
 
             return Ok(query);
@@ -29,10 +27,8 @@ namespace BILLING.API.Modules.Accounts
         [Route("api/Dashboard/GetTodaysPaymentsdata/{pdate}")]
         public IHttpActionResult GetTodaysPaymentsdata(string pdate)
         {
-            string pymtdate = pdate;
-
             var query = db.PaymentDebitDetails
-                            .Where(c => c.PaymentDate == pymtdate)
+                            .Where(c => c.PaymentDate == pdate)
                             .Select(c => c.DebitAmount).Sum();
 
             return Ok(query);
