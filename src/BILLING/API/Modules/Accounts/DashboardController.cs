@@ -39,7 +39,7 @@ namespace BILLING.API.Modules.Accounts
         {
             var query = db.MinorGroupMasters
                         .Where(c => c.MinorGroupCode == "1101-2-1")
-                        .Select(c => c).FirstOrDefault();
+                        .FirstOrDefault();
 
             return Ok(query);
         }
