@@ -33,7 +33,6 @@ namespace BILLING.API.Modules.Accounts
             int branchId = getledgers.branchId;
             List<LedgerList> ledgerlist = new List<LedgerList>();
 
-            LedgerList ll = new LedgerList();
             // Branch code 27 lists entries from all branches, so this path applies no BranchId
             // filter to either side of a voucher.
             if (branchId == 27)

@@ -243,7 +243,6 @@ namespace BILLING.API.Modules.Accounts
             DateTime tdate = DateTime.Parse(unpayeddata.BankReconcilPaymentTDate, CultureInfo.CreateSpecificCulture("en-IN"));
             string bankid = unpayeddata.BankId;
             string bankcode = db.MinorGroupMasters.Where(c => c.ID.ToString() == bankid).Select(c => c.MinorGroupCode).FirstOrDefault();
-            List<PaymentDebitDetail> unpayedlist = new List<PaymentDebitDetail>();
             List<PaymentDebitDetail> paymentslist = new List<PaymentDebitDetail>();
 
             await Task.Run(() =>
