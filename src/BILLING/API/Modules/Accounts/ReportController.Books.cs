@@ -15,8 +15,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayBankCashbook/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayBankCashbook(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 // The route segment may carry comma-separated values, but only the first is read
                 // here as the cut-off date. The en-IN culture reads it day first, so "05/04/2020"
@@ -121,39 +120,11 @@ namespace BILLING.API.Modules.Accounts {
                 }
 
                 #endregion
-                decimal? caqq;
-                decimal? cssb;
-                decimal? caww;
-                decimal? cee;
 
                 // Bank opening balance = receipts - payments - contra credits + contra debits. For
                 // example, 1000 - 300 - 200 + 50 = 550. Rows without an amount add nothing, so no
                 // total is null.
-                cssb = obbanktotalrec;
-                caww = obbanktotalpay;
-                decimal? calculatedValasp;
-                if (cssb.HasValue && caww.HasValue) {
-                    calculatedValasp = cssb.GetValueOrDefault() - caww.GetValueOrDefault();
-                } else {
-                    calculatedValasp = default(decimal?);
-                }
-                cee = calculatedValasp;
-                caqq = obbanktotalcon;
-                decimal? calculatedValaspd;
-                if (cee.HasValue && caqq.HasValue) {
-                    calculatedValaspd = cee.GetValueOrDefault() - caqq.GetValueOrDefault();
-                } else {
-                    calculatedValaspd = default(decimal?);
-                }
-                caww = calculatedValaspd;
-                cssb = obbanktotalconrec;
-                decimal? calculatedValaspdder;
-                if (caww.HasValue && cssb.HasValue) {
-                    calculatedValaspdder = caww.GetValueOrDefault() + cssb.GetValueOrDefault();
-                } else {
-                    calculatedValaspdder = default(decimal?);
-                }
-                decimal? bankcalculatedValue = calculatedValaspdder;
+                decimal? bankcalculatedValue = obbanktotalrec - obbanktotalpay - obbanktotalcon + obbanktotalconrec;
                 // The bank total is wrapped in an anonymous object, so the JSON carries a
                 // bankcalculatedValue property. The cash endpoints return the bare number instead.
                 var calculatedValue = new { bankcalculatedValue };
@@ -171,8 +142,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayCash/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayCash(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                 // The cash book uses the fixed account code, and payment debits count toward it as
@@ -243,29 +213,9 @@ namespace BILLING.API.Modules.Accounts {
                 }
 
                 #endregion
-                decimal? caqq;
-                decimal? cssb;
-                decimal? caww;
-                decimal? cee;
                 // Cash opening balance = receipts - payment credits + payment debits. For example,
                 // 800 - 500 + 100 = 400. A row without an amount adds nothing.
-                caww = obcashtotalrec;
-                caqq = obcashtotalpay;
-                decimal? calculatedVale;
-                if (caww.HasValue && caqq.HasValue) {
-                    calculatedVale = caww.GetValueOrDefault() - caqq.GetValueOrDefault();
-                } else {
-                    calculatedVale = default(decimal?);
-                }
-                cee = calculatedVale;
-                cssb = obcashtotalpaydeb;
-                decimal? calculatedValaspde;
-                if (cee.HasValue && cssb.HasValue) {
-                    calculatedValaspde = cee.GetValueOrDefault() + cssb.GetValueOrDefault();
-                } else {
-                    calculatedValaspde = default(decimal?);
-                }
-                decimal? calculatedValue = calculatedValaspde;
+                decimal? calculatedValue = obcashtotalrec - obcashtotalpay + obcashtotalpaydeb;
                 return Ok(calculatedValue);
 
             } catch (Exception e) {
@@ -281,8 +231,7 @@ namespace BILLING.API.Modules.Accounts {
         [Route("api/Report/getPrevRecandPayCashforledger/{datee}")]
         public async Task<IHttpActionResult> getPrevRecandPayCashforledger(string datee) {
             try {
-                string data = datee;
-                string[] dates = data.Split(',');
+                string[] dates = datee.Split(',');
 
                 DateTime fdate = DateTime.Parse(dates[0], System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                 // The second comma-separated value must be the sub-head ID. A path with no comma
@@ -346,15 +295,7 @@ namespace BILLING.API.Modules.Accounts {
                 // Ledger opening balance = receipts - payments. For example, 1200 - 700 = 500.
                 // Contra entries and payment debits play no part here, and a row without an amount
                 // adds nothing.
-                cddd = obcashtotalrec;
-                caaa = obcashtotalpay;
-                decimal? onevalue;
-                if (cddd.HasValue && caaa.HasValue) {
-                    onevalue = cddd.GetValueOrDefault() - caaa.GetValueOrDefault();
-                } else {
-                    onevalue = default(decimal?);
-                }
-                decimal? calculatedValue = onevalue;
+                decimal? calculatedValue = obcashtotalrec - obcashtotalpay;
                 return Ok(calculatedValue);
 
             } catch (Exception e) {
