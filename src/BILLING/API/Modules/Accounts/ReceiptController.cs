@@ -20,7 +20,6 @@ namespace BILLING.API.Modules.Accounts
             {
                 string Year = "";
                 string[] words = receiptdata.ReceiptDate.Split('-');
-                string x = words[0];
                 int y = Convert.ToInt32(words[1]);
                 int ye1 = Convert.ToInt32(words[2]);
                 int ye = ye1;
@@ -92,8 +91,6 @@ namespace BILLING.API.Modules.Accounts
                 List<CreditList> cr = new List<CreditList>();
                 for (int i = 0; i < receiptdata.CreditList.Count; i++)
                 {
-                    decimal ca = 0;
-                    decimal? cab = ca;
                     var cc = GetCreditToSubGroupCode(receiptdata.CreditList[i].CreditToAccountId);
                     DateTime eeee = DateTime.Parse(receiptdata.CreditList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     cr.Add(new CreditList()
@@ -127,8 +124,6 @@ namespace BILLING.API.Modules.Accounts
                 List<DebitList> dr = new List<DebitList>();
                 for (int i = 0; i < receiptdata.DebitList.Count; i++)
                 {
-                    decimal ca = 0;
-                    decimal? cab = ca;
                     var cc = GetCreditToSubGroupCode(receiptdata.DebitList[i].DebitByAccountId);
                     DateTime eeee = DateTime.Parse(receiptdata.DebitList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     dr.Add(new DebitList()
