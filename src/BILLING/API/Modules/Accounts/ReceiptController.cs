@@ -18,18 +18,17 @@ namespace BILLING.API.Modules.Accounts
         {
             try
             {
-                string Year = "";
+                string financialYear = "";
                 string[] words = receiptdata.ReceiptDate.Split('-');
-                int y = Convert.ToInt32(words[1]);
-                int ye1 = Convert.ToInt32(words[2]);
-                int ye = ye1;
-                if (y < 4)
+                int month = Convert.ToInt32(words[1]);
+                int year = Convert.ToInt32(words[2]);
+                if (month < 4)
                 {
-                    Year = string.Format("{0}-{1}", ye - 1, ye);
+                    financialYear = string.Format("{0}-{1}", year - 1, year);
                 }
                 else
                 {
-                    Year = string.Format("{0}-{1}", ye, ye + 1);
+                    financialYear = string.Format("{0}-{1}", year, year + 1);
                 }
                 if (receiptdata.ChequeNumber == null)
                 {
@@ -166,7 +165,7 @@ namespace BILLING.API.Modules.Accounts
                             cmd.Parameters.AddWithValue("@email", receiptdata.email);
                             cmd.Parameters.AddWithValue("@modeofpayment", receiptdata.modeofpayment);
                             cmd.Parameters.AddWithValue("@BranchId", receiptdata.BranchId);
-                            cmd.Parameters.AddWithValue("@FinancialYear", Year);
+                            cmd.Parameters.AddWithValue("@FinancialYear", financialYear);
                             cmd.Parameters.AddWithValue("@Flag", true);
                             con.Open();
                             cmd.ExecuteNonQuery();
