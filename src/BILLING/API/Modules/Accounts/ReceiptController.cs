@@ -90,8 +90,8 @@ namespace BILLING.API.Modules.Accounts
                 List<CreditList> cr = new List<CreditList>();
                 for (int i = 0; i < receiptdata.CreditList.Count; i++)
                 {
-                    var cc = GetCreditToSubGroupCode(receiptdata.CreditList[i].CreditToAccountId);
-                    DateTime eeee = DateTime.Parse(receiptdata.CreditList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    var subGroupCode = GetCreditToSubGroupCode(receiptdata.CreditList[i].CreditToAccountId);
+                    DateTime receiptDate = DateTime.Parse(receiptdata.CreditList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     cr.Add(new CreditList()
                     {
                         ReceiptNumber = receiptdata.CreditList[i].ReceiptNumber,
@@ -123,8 +123,8 @@ namespace BILLING.API.Modules.Accounts
                 List<DebitList> dr = new List<DebitList>();
                 for (int i = 0; i < receiptdata.DebitList.Count; i++)
                 {
-                    var cc = GetCreditToSubGroupCode(receiptdata.DebitList[i].DebitByAccountId);
-                    DateTime eeee = DateTime.Parse(receiptdata.DebitList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    var subGroupCode = GetCreditToSubGroupCode(receiptdata.DebitList[i].DebitByAccountId);
+                    DateTime receiptDate = DateTime.Parse(receiptdata.DebitList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     dr.Add(new DebitList()
                     {
                         ReceiptNumber = receiptdata.DebitList[i].ReceiptNumber,
