@@ -141,7 +141,7 @@ namespace BILLING.API.Modules.Accounts
                                 CreatedOn = DateTime.Now
                             };
 
-                            var cred = db.tbl_AllReceiptsAndPayments.Add(payment_credit);
+                            db.tbl_AllReceiptsAndPayments.Add(payment_credit);
                             db.SaveChanges();
                         }
 
@@ -164,7 +164,7 @@ namespace BILLING.API.Modules.Accounts
                                 CreatedOn = DateTime.Now
                             };
 
-                            var debit = db.tbl_AllReceiptsAndPayments.Add(payment_debit);
+                            db.tbl_AllReceiptsAndPayments.Add(payment_debit);
                             db.SaveChanges();
                         }
                     }
@@ -336,7 +336,7 @@ namespace BILLING.API.Modules.Accounts
                                 CreatedOn = DateTime.Now
                             };
 
-                            var cred = db.tbl_AllReceiptsAndPayments.Add(receipt_credit);
+                            db.tbl_AllReceiptsAndPayments.Add(receipt_credit);
                             db.SaveChanges();
                         }
 
@@ -359,7 +359,7 @@ namespace BILLING.API.Modules.Accounts
                                 CreatedOn = DateTime.Now
                             };
 
-                            var debit = db.tbl_AllReceiptsAndPayments.Add(receipt_debit);
+                            db.tbl_AllReceiptsAndPayments.Add(receipt_debit);
                             db.SaveChanges();
                         }
                     }
