@@ -20,21 +20,17 @@ namespace BILLING.API.Modules.Accounts
         [HttpPost]
         public int PostPaymentData(PaymentCreditDebitList paymentdata)
         {
-            string paymentDat = paymentdata.PaymentDate;
-            string[] words = paymentDat.Split('-');
-            string dates = words[0];
+            string[] words = paymentdata.PaymentDate.Split('-');
             string months = words[1];
             string years = words[2];
             // January to March belong to the financial year that began the April before.
-            int getyears = Convert.ToInt32(years) - (Convert.ToInt32(months) < 4 ? 1 : 0);
-            int getyears1 = getyears + 1;
-            string getyears2 = Convert.ToString(getyears1);
-            string getyears3 = getyears + "-" + getyears2;
+            int startYear = Convert.ToInt32(years) - (Convert.ToInt32(months) < 4 ? 1 : 0);
+            string financialYear = startYear + "-" + (startYear + 1);
 
             string getMGyear = db.MinorGroupMasters.Max(c => c.FinancialYear);
 
             int result;
-            if (getMGyear == getyears3)
+            if (getMGyear == financialYear)
             {
                 // The summary rows are kept only when the procedure stores the voucher too.
                 var transaction = db.Database.BeginTransaction();
@@ -185,7 +181,7 @@ namespace BILLING.API.Modules.Accounts
                                 cmd.Parameters.AddWithValue("@DDNumber", paymentdata.DDNumber);
                                 cmd.Parameters.AddWithValue("@Narration", paymentdata.Narration);
                                 cmd.Parameters.AddWithValue("@BranchId", 1);
-                                cmd.Parameters.AddWithValue("@FinancialYear", getyears3);
+                                cmd.Parameters.AddWithValue("@FinancialYear", financialYear);
                                 cmd.Parameters.AddWithValue("@Flag", true);
                                 conn.Open();
                                 cmd.ExecuteNonQuery();
@@ -215,21 +211,17 @@ namespace BILLING.API.Modules.Accounts
         [HttpPost]
         public int PostReceipt(CreditDebitList receiptdata)
         {
-            string receiptdat = receiptdata.ReceiptDate;
-            string[] words = receiptdat.Split('-');
-            string date = words[0];
+            string[] words = receiptdata.ReceiptDate.Split('-');
             string month = words[1];
             string year = words[2];
             // January to March belong to the financial year that began the April before.
-            int getyear = Convert.ToInt32(year) - (Convert.ToInt32(month) < 4 ? 1 : 0);
-            int getyear1 = getyear + 1;
-            string getyear2 = Convert.ToString(getyear1);
-            string getyear3 = getyear + "-" + getyear2;
+            int startYear = Convert.ToInt32(year) - (Convert.ToInt32(month) < 4 ? 1 : 0);
+            string financialYear = startYear + "-" + (startYear + 1);
 
             string getMGyear = db.MinorGroupMasters.Max(c => c.FinancialYear);          
 
             int result;
-            if (getMGyear == getyear3)
+            if (getMGyear == financialYear)
             {
                 // The summary rows are kept only when the procedure stores the voucher too.
                 var transaction = db.Database.BeginTransaction();
@@ -381,7 +373,7 @@ namespace BILLING.API.Modules.Accounts
                                 cmd.Parameters.AddWithValue("@DDNumber", receiptdata.DDNumber);
                                 cmd.Parameters.AddWithValue("@Narration", receiptdata.Narration);
                                 cmd.Parameters.AddWithValue("@BranchId", 1);
-                                cmd.Parameters.AddWithValue("@FinancialYear", getyear3);
+                                cmd.Parameters.AddWithValue("@FinancialYear", financialYear);
                                 cmd.Parameters.AddWithValue("@Flag", true);
                                 conn.Open();
                                 cmd.ExecuteNonQuery();
