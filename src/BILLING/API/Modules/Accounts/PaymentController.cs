@@ -20,10 +20,9 @@ namespace BILLING.API.Modules.Accounts
         {
             string[] split = paymentdata.PaymentDate.Split(new Char[] { '-' });
 
-            int i = 0;
-            int tempvalue = 0;
+            int endYear = 0;
+            int startYear = 0;
 
-            string dd = split[0];
             string mm = split[1];
             string yy = split[2];
 
@@ -32,20 +31,16 @@ namespace BILLING.API.Modules.Accounts
 
             if (month > 3)
             {
-                i = year + 1;
-                int val = Convert.ToInt32(yy);
-                tempvalue =  val;
+                endYear = year + 1;
+                startYear = year;
             }
             else
             {
-                i = year;
-                int val = Convert.ToInt32(yy);
-                tempvalue = val- 1;
+                endYear = year;
+                startYear = year - 1;
             }
-            string currentFinancialyear = Convert.ToString(i);
-            string taopstring = Convert.ToString(tempvalue);
 
-            string financialyear = taopstring + "-" + currentFinancialyear;
+            string financialyear = startYear + "-" + endYear;
 
             string dbfinancialyear = db.MinorGroupMasters.Max(c => c.FinancialYear);
 
