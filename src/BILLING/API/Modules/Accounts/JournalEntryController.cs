@@ -52,8 +52,7 @@ namespace BILLING.API.Modules.Accounts
                     // The refusal still answers 200 OK, and its body is the literal text "null"
                     // rather than a null value. Callers can only tell a refused entry from a saved
                     // one by checking that body.
-                    var Not_saved = "null";
-                    return Ok(Not_saved);
+                    return Ok("null");
                 }
             }
             foreach (var v in journalentrydata.JournalEntryDebitList)
@@ -66,8 +65,7 @@ namespace BILLING.API.Modules.Accounts
                 // same split and the same "null" reply.
                 if (Currentaccountcode == "1132-2")
                 {
-                    var Not_saved = "null";
-                    return Ok(Not_saved);
+                    return Ok("null");
                 }
             }
 
