@@ -40,8 +40,8 @@ namespace BILLING.API.Modules.Accounts
                 // The lookup returns null when no MinorGroupMasters row matches the id, and Split
                 // then throws. A code with no '-' leaves only one part, so reading index 1 throws
                 // IndexOutOfRangeException.
-                string[] MinorGroupCode = MinorGroupCodeDB.Split('-');
-                var Currentaccountcode = MinorGroupCode[0] + "-" + MinorGroupCode[1];
+                string[] codeParts = MinorGroupCodeDB.Split('-');
+                var Currentaccountcode = codeParts[0] + "-" + codeParts[1];
 
                 // A credit line whose minor group code starts with "1132-2" stops the whole
                 // request before anything is written, so no journal lines reach the procedure. For
@@ -58,8 +58,8 @@ namespace BILLING.API.Modules.Accounts
             foreach (var v in journalentrydata.JournalEntryDebitList)
             {
                 var MinorGroupCodeDB = GetDebitToMinorGroupCode(v.DebitByAccountId);
-                string[] MinorGroupCode = MinorGroupCodeDB.Split('-');
-                var Currentaccountcode = MinorGroupCode[0] + "-" + MinorGroupCode[1];
+                string[] codeParts = MinorGroupCodeDB.Split('-');
+                var Currentaccountcode = codeParts[0] + "-" + codeParts[1];
 
                 // The debit side applies the same reserved group rule as the credit side, with the
                 // same split and the same "null" reply.
