@@ -322,11 +322,11 @@ namespace BILLING.API.Modules.Accounts
         [HttpPost]
         public IHttpActionResult updateob(tbl_OBCB data)
         {
-            List<tbl_OBCB> creadit = db.tbl_OBCB.Where(c => c.Id == data.Id && c.AccountID == data.AccountID).ToList();
-            for (int i = 0; i < creadit.Count; i++)
+            List<tbl_OBCB> balances = db.tbl_OBCB.Where(c => c.Id == data.Id && c.AccountID == data.AccountID).ToList();
+            for (int i = 0; i < balances.Count; i++)
             {
-                creadit[i].OpeningBalance = data.OpeningBalance;
-                db.Entry(creadit[i]).State = System.Data.Entity.EntityState.Modified;
+                balances[i].OpeningBalance = data.OpeningBalance;
+                db.Entry(balances[i]).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
             return Ok("1");
