@@ -18,19 +18,17 @@ namespace BILLING.API.Modules.Accounts
         {
             try
             {
-                string Year = "";
+                string financialYear = "";
                 string[] words = receiptdata.ReceiptDate.Split('-');
-                string x = words[0];
-                int y = Convert.ToInt32(words[1]);
-                int ye1 = Convert.ToInt32(words[2]);
-                int ye = ye1;
-                if (y < 4)
+                int month = Convert.ToInt32(words[1]);
+                int year = Convert.ToInt32(words[2]);
+                if (month < 4)
                 {
-                    Year = string.Format("{0}-{1}", ye - 1, ye);
+                    financialYear = string.Format("{0}-{1}", year - 1, year);
                 }
                 else
                 {
-                    Year = string.Format("{0}-{1}", ye, ye + 1);
+                    financialYear = string.Format("{0}-{1}", year, year + 1);
                 }
                 if (receiptdata.ChequeNumber == null)
                 {
@@ -92,10 +90,8 @@ namespace BILLING.API.Modules.Accounts
                 List<CreditList> cr = new List<CreditList>();
                 for (int i = 0; i < receiptdata.CreditList.Count; i++)
                 {
-                    decimal ca = 0;
-                    decimal? cab = ca;
-                    var cc = GetCreditToSubGroupCode(receiptdata.CreditList[i].CreditToAccountId);
-                    DateTime eeee = DateTime.Parse(receiptdata.CreditList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    var subGroupCode = GetCreditToSubGroupCode(receiptdata.CreditList[i].CreditToAccountId);
+                    DateTime receiptDate = DateTime.Parse(receiptdata.CreditList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     cr.Add(new CreditList()
                     {
                         ReceiptNumber = receiptdata.CreditList[i].ReceiptNumber,
@@ -127,10 +123,8 @@ namespace BILLING.API.Modules.Accounts
                 List<DebitList> dr = new List<DebitList>();
                 for (int i = 0; i < receiptdata.DebitList.Count; i++)
                 {
-                    decimal ca = 0;
-                    decimal? cab = ca;
-                    var cc = GetCreditToSubGroupCode(receiptdata.DebitList[i].DebitByAccountId);
-                    DateTime eeee = DateTime.Parse(receiptdata.DebitList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
+                    var subGroupCode = GetCreditToSubGroupCode(receiptdata.DebitList[i].DebitByAccountId);
+                    DateTime receiptDate = DateTime.Parse(receiptdata.DebitList[i].ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     dr.Add(new DebitList()
                     {
                         ReceiptNumber = receiptdata.DebitList[i].ReceiptNumber,
@@ -171,7 +165,7 @@ namespace BILLING.API.Modules.Accounts
                             cmd.Parameters.AddWithValue("@email", receiptdata.email);
                             cmd.Parameters.AddWithValue("@modeofpayment", receiptdata.modeofpayment);
                             cmd.Parameters.AddWithValue("@BranchId", receiptdata.BranchId);
-                            cmd.Parameters.AddWithValue("@FinancialYear", Year);
+                            cmd.Parameters.AddWithValue("@FinancialYear", financialYear);
                             cmd.Parameters.AddWithValue("@Flag", true);
                             con.Open();
                             cmd.ExecuteNonQuery();
@@ -328,11 +322,11 @@ namespace BILLING.API.Modules.Accounts
         [HttpPost]
         public IHttpActionResult updateob(tbl_OBCB data)
         {
-            List<tbl_OBCB> creadit = db.tbl_OBCB.Where(c => c.Id == data.Id && c.AccountID == data.AccountID).ToList();
-            for (int i = 0; i < creadit.Count; i++)
+            List<tbl_OBCB> balances = db.tbl_OBCB.Where(c => c.Id == data.Id && c.AccountID == data.AccountID).ToList();
+            for (int i = 0; i < balances.Count; i++)
             {
-                creadit[i].OpeningBalance = data.OpeningBalance;
-                db.Entry(creadit[i]).State = System.Data.Entity.EntityState.Modified;
+                balances[i].OpeningBalance = data.OpeningBalance;
+                db.Entry(balances[i]).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
             return Ok("1");
