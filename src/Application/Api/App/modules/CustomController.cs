@@ -310,7 +310,7 @@ namespace Application.Api.App.modules
         public List<Document> GetPerticularpaymentDocuments([FromUri(Name = "id")] int paymentnumber)
         {
             List<Document> docs = new List<Document>();
-            foreach (var r in _db.paymentfolderdetails.Where(c => c.Paymentnumber == paymentnumber.ToString()).Select(c => c).ToList())
+            foreach (var r in _db.paymentfolderdetails.Where(c => c.Paymentnumber == paymentnumber.ToString()).ToList())
             {
                 Document g = new Document
                 {
@@ -340,7 +340,7 @@ namespace Application.Api.App.modules
         public List<Documentr> GetPerticularrecieptDocuments([FromUri(Name = "id")] int recieptnumber)
         {
             List<Documentr> docs = new List<Documentr>();
-            foreach (var r in _db.recieptfolderdetails.Where(c => c.Recieptnumber == recieptnumber.ToString()).Select(c => c).ToList())
+            foreach (var r in _db.recieptfolderdetails.Where(c => c.Recieptnumber == recieptnumber.ToString()).ToList())
             {
                 Documentr g = new Documentr
                 {
@@ -359,7 +359,7 @@ namespace Application.Api.App.modules
         {
 
 
-            recieptfolderdetail gal = _db.recieptfolderdetails.Where(c => c.Recieptnumber == id.ToString()).Select(c => c).FirstOrDefault();
+            recieptfolderdetail gal = _db.recieptfolderdetails.Where(c => c.Recieptnumber == id.ToString()).FirstOrDefault();
 
             if (gal == null)
             {
@@ -422,9 +422,9 @@ namespace Application.Api.App.modules
         [HttpGet]
         public async Task<IHttpActionResult> DeleteStudentRegistration([FromUri(Name = "id")] string id)
         {
-            StudentRegistration studentRegistration = _db.StudentRegistrations.Where(c => c.Sid == id).Select(c => c).FirstOrDefault();
-            StudentPhoto sphoto = _db.StudentPhotoes.Where(c => c.Sid == id).Select(c => c).FirstOrDefault();
-            StudentHistory shistory = _db.StudentHistories.Where(c => c.SID == id).Select(c => c).FirstOrDefault();
+            StudentRegistration studentRegistration = _db.StudentRegistrations.Where(c => c.Sid == id).FirstOrDefault();
+            StudentPhoto sphoto = _db.StudentPhotoes.Where(c => c.Sid == id).FirstOrDefault();
+            StudentHistory shistory = _db.StudentHistories.Where(c => c.SID == id).FirstOrDefault();
             if (studentRegistration != null)
             {
                 _db.StudentRegistrations.Remove(studentRegistration);
@@ -450,10 +450,10 @@ namespace Application.Api.App.modules
         [HttpGet]
         public async Task<IHttpActionResult> deleteRecRow(int id)
         {
-            ReceiptCreditDetail reccred = _db.ReceiptCreditDetails.Where(c => c.ReceiptNumber == id).Select(c => c).FirstOrDefault();
-            ReceiptDebitDetail recdeb = _db.ReceiptDebitDetails.Where(c => c.ReceiptNumber == id).Select(c => c).FirstOrDefault();
+            ReceiptCreditDetail reccred = _db.ReceiptCreditDetails.Where(c => c.ReceiptNumber == id).FirstOrDefault();
+            ReceiptDebitDetail recdeb = _db.ReceiptDebitDetails.Where(c => c.ReceiptNumber == id).FirstOrDefault();
 
-            var reclist = _db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == id && c.VoucherType == "Receipt").Select(c => c).ToList();
+            var reclist = _db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == id && c.VoucherType == "Receipt").ToList();
 
             if (reccred == null && recdeb == null)
             {
@@ -486,10 +486,10 @@ namespace Application.Api.App.modules
         [HttpGet]
         public async Task<IHttpActionResult> deletePayRow(int id)
         {
-            PaymentCreditDetail paycred = _db.PaymentCreditDetails.Where(c => c.PaymentNumber == id).Select(c => c).FirstOrDefault();
-            PaymentDebitDetail paydeb = _db.PaymentDebitDetails.Where(c => c.PaymentNumber == id).Select(c => c).FirstOrDefault();
+            PaymentCreditDetail paycred = _db.PaymentCreditDetails.Where(c => c.PaymentNumber == id).FirstOrDefault();
+            PaymentDebitDetail paydeb = _db.PaymentDebitDetails.Where(c => c.PaymentNumber == id).FirstOrDefault();
 
-            var paylist = _db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == id && c.VoucherType == "Payment").Select(c => c).ToList();
+            var paylist = _db.tbl_AllReceiptsAndPayments.Where(c => c.TransactionNumber == id && c.VoucherType == "Payment").ToList();
 
             if (paycred == null && paydeb == null)
             {
@@ -522,7 +522,7 @@ namespace Application.Api.App.modules
         {
 
 
-            paymentfolderdetail gal = _db.paymentfolderdetails.Where(c => c.Paymentnumber == id.ToString()).Select(c => c).FirstOrDefault();
+            paymentfolderdetail gal = _db.paymentfolderdetails.Where(c => c.Paymentnumber == id.ToString()).FirstOrDefault();
 
             if (gal == null)
             {
@@ -629,7 +629,7 @@ namespace Application.Api.App.modules
         {
 
 
-            contrafolderdetail gal = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).Select(c => c).FirstOrDefault();
+            contrafolderdetail gal = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).FirstOrDefault();
 
             if (gal == null)
             {
@@ -646,9 +646,9 @@ namespace Application.Api.App.modules
         [HttpGet]
         public async Task<IHttpActionResult> deletecontraRow(int id)
         {
-            ContraEntryCreditDetail contracred = _db.ContraEntryCreditDetails.Where(c => c.ContraEntryNumber == id).Select(c => c).FirstOrDefault();
-            ContraEntryDebitDetail contradeb = _db.ContraEntryDebitDetails.Where(c => c.ContraEntryNumber == id).Select(c => c).FirstOrDefault();
-            List<contrafolderdetail> contrafolder = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).Select(c => c).ToList();
+            ContraEntryCreditDetail contracred = _db.ContraEntryCreditDetails.Where(c => c.ContraEntryNumber == id).FirstOrDefault();
+            ContraEntryDebitDetail contradeb = _db.ContraEntryDebitDetails.Where(c => c.ContraEntryNumber == id).FirstOrDefault();
+            List<contrafolderdetail> contrafolder = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).ToList();
             if (contracred == null && contradeb == null)
             {
                 return NotFound();

@@ -469,7 +469,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         public async Task<IHttpActionResult> ResetNewPassword(NewPasswordChange passChange)
         {
 
-            var getUserDetails = db.A_U_Management.Where(c => c.UserID == passChange.UserID).Select(c => c).FirstOrDefault();
+            var getUserDetails = db.A_U_Management.Where(c => c.UserID == passChange.UserID).FirstOrDefault();
             if (getUserDetails == null)
             {
                 return NotFound();
