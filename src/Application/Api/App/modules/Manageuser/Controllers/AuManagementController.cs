@@ -573,7 +573,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
         public async Task<IHttpActionResult> Postdecision(Decisondetails data1)
         {
-            var timer = Stopwatch.StartNew();
             try
             {
                 var data = new Acceptorreject
@@ -634,7 +633,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         [HttpPost]
         public async Task<IHttpActionResult> Putdcision(Decisondetails data1)
         {
-            var timer = Stopwatch.StartNew();
             try
             {
                 var data = db.Acceptorrejects.Where(c => c.Id == data1.ID).FirstOrDefault();
@@ -757,10 +755,9 @@ namespace Application.Api.App.modules.Manageuser.Controllers
             //IF PERCENTAGE IS GIVEN
             if (incrementsalary.SalaryIncrementinPer != 0)
             {
-                var src = incrementsalary.SalaryIncrementinPer;
                 var findbasicamt = db.V_Workflow_History_Payment_Master.Where(c => c.EmpId == incrementsalary.EmpId).OrderByDescending(c => c.PaymentID).Select(c => c.GrossAmount).FirstOrDefault();
 
-                decimal salaryIncrementAmount = Convert.ToDecimal((findbasicamt * src) / percent);
+                decimal salaryIncrementAmount = Convert.ToDecimal((findbasicamt * incrementsalary.SalaryIncrementinPer) / percent);
 
                 var getbasicsalary = db.Emp_Job_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).Select(c => c.BasicPay).FirstOrDefault();
 
