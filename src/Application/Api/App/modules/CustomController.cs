@@ -247,7 +247,7 @@ namespace Application.Api.App.modules
         public async Task<IHttpActionResult> Uploadpaymentdoc()
         {
             var httpRequest = HttpContext.Current.Request;
-            var paymentnumber = httpRequest["PaymentNumber"]; ;
+            var paymentnumber = httpRequest["PaymentNumber"];
             string doclink = "";
             string sPath = "";
             sPath = HostingEnvironment.MapPath("~/locker/");
@@ -378,7 +378,7 @@ namespace Application.Api.App.modules
         public async Task<IHttpActionResult> Uploadrecieptdoc()
         {
             var httpRequest = HttpContext.Current.Request;
-            var recieptnumber = httpRequest["ReceiptNumber"]; ;
+            var recieptnumber = httpRequest["ReceiptNumber"];
             string doclink = "";
             string sPath = "";
             sPath = HostingEnvironment.MapPath("~/locker/");
@@ -542,7 +542,7 @@ namespace Application.Api.App.modules
         public async Task<IHttpActionResult> Uploadcontradoc()
         {
             var httpRequest = HttpContext.Current.Request;
-            var contranumber = httpRequest["ContraEntryNumber"]; ;
+            var contranumber = httpRequest["ContraEntryNumber"];
             string doclink = "";
             string sPath = "";
             sPath = HostingEnvironment.MapPath("~/locker/");
