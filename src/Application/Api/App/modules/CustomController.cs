@@ -359,19 +359,19 @@ namespace Application.Api.App.modules
         {
 
 
-            recieptfolderdetail gal = _db.recieptfolderdetails.Where(c => c.Recieptnumber == id.ToString()).FirstOrDefault();
+            recieptfolderdetail doc = _db.recieptfolderdetails.Where(c => c.Recieptnumber == id.ToString()).FirstOrDefault();
 
-            if (gal == null)
+            if (doc == null)
             {
                 return NotFound();
             }
 
 
-            _db.recieptfolderdetails.Remove(gal);
+            _db.recieptfolderdetails.Remove(doc);
 
             await _db.SaveChangesAsync();
 
-            return Ok(gal);
+            return Ok(doc);
         }
 
         [HttpPost]
@@ -522,19 +522,19 @@ namespace Application.Api.App.modules
         {
 
 
-            paymentfolderdetail gal = _db.paymentfolderdetails.Where(c => c.Paymentnumber == id.ToString()).FirstOrDefault();
+            paymentfolderdetail doc = _db.paymentfolderdetails.Where(c => c.Paymentnumber == id.ToString()).FirstOrDefault();
 
-            if (gal == null)
+            if (doc == null)
             {
                 return NotFound();
             }
 
 
-            _db.paymentfolderdetails.Remove(gal);
+            _db.paymentfolderdetails.Remove(doc);
 
             await _db.SaveChangesAsync();
 
-            return Ok(gal);
+            return Ok(doc);
         }
 
 
@@ -629,18 +629,18 @@ namespace Application.Api.App.modules
         {
 
 
-            contrafolderdetail gal = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).FirstOrDefault();
+            contrafolderdetail doc = _db.contrafolderdetails.Where(c => c.Contranumber == id.ToString()).FirstOrDefault();
 
-            if (gal == null)
+            if (doc == null)
             {
                 return NotFound();
             }
 
-            _db.contrafolderdetails.Remove(gal);
+            _db.contrafolderdetails.Remove(doc);
 
             await _db.SaveChangesAsync();
 
-            return Ok(gal);
+            return Ok(doc);
         }
 
         [HttpGet]
