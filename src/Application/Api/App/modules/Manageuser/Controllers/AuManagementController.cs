@@ -32,14 +32,14 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                 var postedData = HttpContext.Current.Request;
 
 
-                var getamt = postedData["amt"];
-                var getnum = postedData["token"];
+                var amount = postedData["amt"];
+                var token = postedData["token"];
                 StripeConfiguration.ApiKey = "YOUR_STRIPE_SECRET_KEY";
                 var options = new ChargeCreateOptions
                 {
-                    Amount = Convert.ToInt32(getamt),
+                    Amount = Convert.ToInt32(amount),
                     Currency = "inr",
-                    Source = getnum,
+                    Source = token,
                 };
 
                 var service = new ChargeService();
@@ -306,9 +306,9 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
             var emaildata = db.A_U_Management.Where(c => c.Email == aUManagement.Email).FirstOrDefault();
             var celldata = db.A_U_Management.Where(c => c.PhoneNumber == aUManagement.PhoneNumber).FirstOrDefault();
-            var username = db.A_U_Management.Where(c => c.UserName == aUManagement.UserName).FirstOrDefault();
+            var usernamedata = db.A_U_Management.Where(c => c.UserName == aUManagement.UserName).FirstOrDefault();
 
-            if(username!=null)
+            if(usernamedata!=null)
             {
                 msg = "username";
             }
@@ -685,10 +685,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
             try
             {
-                Emp_Job_Details checkwhethreexistornot = db.Emp_Job_Details
+                Emp_Job_Details existingJobDetails = db.Emp_Job_Details
                     .Where(c => c.EmpUniqueId == employeeJobDetails.EmpUniqueId)
                     .FirstOrDefault();
-                if (checkwhethreexistornot == null)
+                if (existingJobDetails == null)
                 {
                     db.Emp_Job_Details.Add(employeeJobDetails);
                     await db.SaveChangesAsync();
@@ -903,14 +903,14 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
 
             db.Entry(updatebasicsalary).State = EntityState.Modified;
-            var emp=db.Bonus_Table.Where(c=>c.EmpId==bonus.EmpId).FirstOrDefault();
-            if (emp == null)
+            var existingBonus=db.Bonus_Table.Where(c=>c.EmpId==bonus.EmpId).FirstOrDefault();
+            if (existingBonus == null)
             {
                 db.Bonus_Table.Add(bonus);
             }
             else
             {
-                emp.BonusAmount = emp.BonusAmount + bonus.BonusAmount;
+                existingBonus.BonusAmount = existingBonus.BonusAmount + bonus.BonusAmount;
             }
 
           
