@@ -32,14 +32,14 @@ namespace Application.Api.App.modules.Manageuser.Controllers
                 var postedData = HttpContext.Current.Request;
 
 
-                var getamt = postedData["amt"];
-                var getnum = postedData["token"];
+                var amount = postedData["amt"];
+                var token = postedData["token"];
                 StripeConfiguration.ApiKey = "YOUR_STRIPE_SECRET_KEY";
                 var options = new ChargeCreateOptions
                 {
-                    Amount = Convert.ToInt32(getamt),
+                    Amount = Convert.ToInt32(amount),
                     Currency = "inr",
-                    Source = getnum,
+                    Source = token,
                 };
 
                 var service = new ChargeService();
@@ -306,9 +306,9 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
             var emaildata = db.A_U_Management.Where(c => c.Email == aUManagement.Email).FirstOrDefault();
             var celldata = db.A_U_Management.Where(c => c.PhoneNumber == aUManagement.PhoneNumber).FirstOrDefault();
-            var username = db.A_U_Management.Where(c => c.UserName == aUManagement.UserName).FirstOrDefault();
+            var usernamedata = db.A_U_Management.Where(c => c.UserName == aUManagement.UserName).FirstOrDefault();
 
-            if(username!=null)
+            if(usernamedata!=null)
             {
                 msg = "username";
             }
@@ -469,7 +469,7 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         public async Task<IHttpActionResult> ResetNewPassword(NewPasswordChange passChange)
         {
 
-            var getUserDetails = db.A_U_Management.Where(c => c.UserID == passChange.UserID).Select(c => c).FirstOrDefault();
+            var getUserDetails = db.A_U_Management.Where(c => c.UserID == passChange.UserID).FirstOrDefault();
             if (getUserDetails == null)
             {
                 return NotFound();
@@ -573,7 +573,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
         public async Task<IHttpActionResult> Postdecision(Decisondetails data1)
         {
-            var timer = Stopwatch.StartNew();
             try
             {
                 var data = new Acceptorreject
@@ -634,7 +633,6 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         [HttpPost]
         public async Task<IHttpActionResult> Putdcision(Decisondetails data1)
         {
-            var timer = Stopwatch.StartNew();
             try
             {
                 var data = db.Acceptorrejects.Where(c => c.Id == data1.ID).FirstOrDefault();
@@ -687,10 +685,10 @@ namespace Application.Api.App.modules.Manageuser.Controllers
         {
             try
             {
-                Emp_Job_Details checkwhethreexistornot = db.Emp_Job_Details
+                Emp_Job_Details existingJobDetails = db.Emp_Job_Details
                     .Where(c => c.EmpUniqueId == employeeJobDetails.EmpUniqueId)
                     .FirstOrDefault();
-                if (checkwhethreexistornot == null)
+                if (existingJobDetails == null)
                 {
                     db.Emp_Job_Details.Add(employeeJobDetails);
                     await db.SaveChangesAsync();
@@ -757,10 +755,9 @@ namespace Application.Api.App.modules.Manageuser.Controllers
             //IF PERCENTAGE IS GIVEN
             if (incrementsalary.SalaryIncrementinPer != 0)
             {
-                var src = incrementsalary.SalaryIncrementinPer;
                 var findbasicamt = db.V_Workflow_History_Payment_Master.Where(c => c.EmpId == incrementsalary.EmpId).OrderByDescending(c => c.PaymentID).Select(c => c.GrossAmount).FirstOrDefault();
 
-                decimal salaryIncrementAmount = Convert.ToDecimal((findbasicamt * src) / percent);
+                decimal salaryIncrementAmount = Convert.ToDecimal((findbasicamt * incrementsalary.SalaryIncrementinPer) / percent);
 
                 var getbasicsalary = db.Emp_Job_Details.Where(c => c.EmpUniqueId == incrementsalary.EmpId).Select(c => c.BasicPay).FirstOrDefault();
 
@@ -906,14 +903,14 @@ namespace Application.Api.App.modules.Manageuser.Controllers
 
 
             db.Entry(updatebasicsalary).State = EntityState.Modified;
-            var emp=db.Bonus_Table.Where(c=>c.EmpId==bonus.EmpId).FirstOrDefault();
-            if (emp == null)
+            var existingBonus=db.Bonus_Table.Where(c=>c.EmpId==bonus.EmpId).FirstOrDefault();
+            if (existingBonus == null)
             {
                 db.Bonus_Table.Add(bonus);
             }
             else
             {
-                emp.BonusAmount = emp.BonusAmount + bonus.BonusAmount;
+                existingBonus.BonusAmount = existingBonus.BonusAmount + bonus.BonusAmount;
             }
 
           
