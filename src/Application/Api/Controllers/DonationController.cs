@@ -328,11 +328,7 @@ namespace Application.Api.Controllers
                 var sumdebitfromdailry = db.PaymentDebitDetails.Where(c => c.DebitByAccountId == creditaccode).Select(c => c.DebitAmount).Sum();
                 if (sumdebitfromdailry == null) { sumdebitfromdailry = 0; }
                 var sumopeningbalancecr = db.MinorGroupMasters.Where(c => c.MinorGroupCode == creditaccode).Select(c => c.OpeningBalance).FirstOrDefault();
-                decimal? credit1 = sumopeningbalancecr;
-                decimal? debit1 = sumcreditfromdailry;
-                decimal? creditminusdebit = credit1 + debit1;
-                decimal? debit2 = sumdebitfromdailry;
-                decimal? closingbalance = creditminusdebit - debit2;
+                decimal? closingbalance = sumopeningbalancecr + sumcreditfromdailry - sumdebitfromdailry;
 
                 //Cr
                 if (closingbalance >= 0)
@@ -379,11 +375,7 @@ namespace Application.Api.Controllers
                 var sumCreditfromdailry2 = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == debititaccode).Select(c => c.CreditAmount).Sum();
                 if (sumCreditfromdailry2 == null) { sumCreditfromdailry2 = 0; }
                 var sumopeningbalancecr2 = db.MinorGroupMasters.Where(c => c.MinorGroupCode == debititaccode).Select(c => c.OpeningBalance).FirstOrDefault();
-                decimal? credit11 = sumopeningbalancecr2;
-                decimal? debit11 = sumdebitfromdailry1;
-                decimal? creditminusdebit2 = credit11 + debit11;
-                decimal? debit22 = sumCreditfromdailry2;
-                decimal? closingbalance2 = creditminusdebit2 - debit22;
+                decimal? closingbalance2 = sumopeningbalancecr2 + sumdebitfromdailry1 - sumCreditfromdailry2;
 
                 //Cr
                 if (closingbalance2 >= 0)
