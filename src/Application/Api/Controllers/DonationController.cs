@@ -74,7 +74,7 @@ namespace Application.Api.Controllers
         public async Task<IHttpActionResult> GetReceiptDetails(string data)
         {
             var id = Convert.ToInt32(data);
-            var receiptdetails = db.Donations.Where(c => c.ReceiptUniqueNo == id).Select(c => c).FirstOrDefault();
+            var receiptdetails = db.Donations.Where(c => c.ReceiptUniqueNo == id).FirstOrDefault();
             return Ok(receiptdetails);
         }
 
@@ -83,7 +83,7 @@ namespace Application.Api.Controllers
         public async Task<IHttpActionResult> GetdonationReceiptDetails(string data)
         {
             var id = Convert.ToInt32(data);
-            var receiptdetails = db.OfflineFeeDetailsTables.Where(c => c.Id == id).Select(c => c).FirstOrDefault();
+            var receiptdetails = db.OfflineFeeDetailsTables.Where(c => c.Id == id).FirstOrDefault();
             return Ok(receiptdetails);
         }
 
@@ -403,7 +403,7 @@ namespace Application.Api.Controllers
                 var totaldebit = db.PaymentDebitDetails.Sum(c => c.DebitAmount);
                 if (totaldebit == null) { totaldebit = 0; }
 
-                var results2 = db.MinorGroupMasters.Where(c => c.MinorGroupCode.Substring(0, 5) == "2222A").Select(c => c).ToList();
+                var results2 = db.MinorGroupMasters.Where(c => c.MinorGroupCode.Substring(0, 5) == "2222A").ToList();
                 List<AdditionsforProfitLoss> listaddition = new List<AdditionsforProfitLoss>();
                 foreach (var eve in results2)
                 {
@@ -431,28 +431,24 @@ namespace Application.Api.Controllers
         }
         private string GetCreditToAccountName(string creditToAccountId)
         {
-            var id = creditToAccountId;
-            var name = db.MinorGroupMasters.Where(c => c.MinorGroupCode == id).Select(c => c.MinorGroup).FirstOrDefault();
+            var name = db.MinorGroupMasters.Where(c => c.MinorGroupCode == creditToAccountId).Select(c => c.MinorGroup).FirstOrDefault();
             return name;
         }
 
         private string GetCreditToAccountCode(string creditToAccountId)
         {
-            var id = creditToAccountId;
-            var code = db.MinorGroupMasters.Where(c => c.MinorGroupCode == id).Select(c => c.MinorGroupCode).FirstOrDefault();
+            var code = db.MinorGroupMasters.Where(c => c.MinorGroupCode == creditToAccountId).Select(c => c.MinorGroupCode).FirstOrDefault();
             return code;
         }
         private string GetDebitByAccountName(string debitByAccountId)
         {
-            var id = debitByAccountId;
-            var name = db.MinorGroupMasters.Where(c => c.MinorGroupCode == id).Select(c => c.MinorGroup).FirstOrDefault();
+            var name = db.MinorGroupMasters.Where(c => c.MinorGroupCode == debitByAccountId).Select(c => c.MinorGroup).FirstOrDefault();
             return name;
         }
 
         private string GetDebitByAccountCode(string debitByAccountId)
         {
-            var id = debitByAccountId;
-            var code = db.MinorGroupMasters.Where(c => c.MinorGroupCode == id).Select(c => c.MinorGroupCode).FirstOrDefault();
+            var code = db.MinorGroupMasters.Where(c => c.MinorGroupCode == debitByAccountId).Select(c => c.MinorGroupCode).FirstOrDefault();
             return code;
         }
 
@@ -507,7 +503,6 @@ namespace Application.Api.Controllers
         public async Task<IHttpActionResult> PostatendanceData(attendance data1)
         {
 
-            var timer = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 for (var j = 0; j < data1.AttendenceList.Count; j++)
@@ -597,7 +592,7 @@ namespace Application.Api.Controllers
                         AttendanceBy = data1.AttendenceList[j].AttendanceBy,
                         Month = month
                     };
-                    var prevresult = db.tbl_Attendance.Add(prev);
+                    db.tbl_Attendance.Add(prev);
                     await db.SaveChangesAsync();
                 }
                 return Ok("success");
@@ -631,7 +626,7 @@ namespace Application.Api.Controllers
             DateTime? startdate = yeardates.StartDate;
             DateTime? EndDate = yeardates.Enddate;
 
-            decimal? amountpaying = new decimal?(Convert.ToDecimal(data.Amountpaying));
+            decimal? amountpaying = Convert.ToDecimal(data.Amountpaying);
             var OfflineFeeDetailsTable = db.OfflineFeeDetailsTables.Where(p => p.SID == data.Sid && p.FeeType == data.categoryId && p.date >= startdate && p.date <= EndDate).ToList();
             for (int i = 0; i < OfflineFeeDetailsTable.Count; i++)
             {
