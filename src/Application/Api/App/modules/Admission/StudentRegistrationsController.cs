@@ -61,11 +61,8 @@ namespace Application.Api.App.modules.Admission
         public IHttpActionResult GetempDetails(string id)
         {
 
-            List<emp_detailsVM> emp_Basic = new List<emp_detailsVM>();    
-
             Emp_BasicInformation_Details student = db.Emp_BasicInformation_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
             Emp_Job_Details empjob = db.Emp_Job_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
-            StudentRegistration user = db.StudentRegistrations.FirstOrDefault(c => c.Sid == id);
             if (student == null || empjob == null)
             {
                 return NotFound();
@@ -93,7 +90,6 @@ namespace Application.Api.App.modules.Admission
                   MobileNumber= student.MobileNumber,
 
             };
-            emp_Basic.Add(emp_details);
             if (emp_details == null)
             {
                 return NotFound();
@@ -104,8 +100,6 @@ namespace Application.Api.App.modules.Admission
 
         public IHttpActionResult GetvolDetails(string id)
         {
-
-            List<emp_detailsVM> emp_Basic = new List<emp_detailsVM>();
 
             vol_BasicInformation_Details student = db.vol_BasicInformation_Details.Where(c => c.EmpUniqueId == id).FirstOrDefault();
             if (student == null)
@@ -129,7 +123,6 @@ namespace Application.Api.App.modules.Admission
                 MobileNumber = student.MobileNumber,
 
             };
-            emp_Basic.Add(emp_details);
             if (emp_details == null)
             {
                 return NotFound();
@@ -182,7 +175,6 @@ namespace Application.Api.App.modules.Admission
             List<StudentPhoto> list1 = db.StudentPhotoes.Where(c => c.Sid == id).ToList();
             foreach (var item in list1)
             {
-                StudentPhoto PhotoDetails = db.StudentPhotoes.Where(c => c.Sid == item.Sid).FirstOrDefault();
                 StudentPhoto student1 = new StudentPhoto
                 {
                     Sid = item.Sid,
@@ -209,7 +201,6 @@ namespace Application.Api.App.modules.Admission
             List<tbl_Emp_reg_img> list1 = db.tbl_Emp_reg_img.Where(c => c.empId == id).ToList();
             foreach (var item in list1)
             {
-                tbl_Emp_reg_img PhotoDetails = db.tbl_Emp_reg_img.Where(c => c.empId == item.empId).FirstOrDefault();
                 tbl_Emp_reg_img student1 = new tbl_Emp_reg_img
                 {
                     bloblink = item.bloblink,
@@ -229,7 +220,6 @@ namespace Application.Api.App.modules.Admission
             List<tbl_vol_reg_img> list1 = db.tbl_vol_reg_img.Where(c => c.empId == id).ToList();
             foreach (var item in list1)
             {
-                tbl_vol_reg_img PhotoDetails = db.tbl_vol_reg_img.Where(c => c.empId == item.empId).FirstOrDefault();
                 tbl_vol_reg_img student1 = new tbl_vol_reg_img
                 {
                     bloblink = item.bloblink,
@@ -329,12 +319,10 @@ namespace Application.Api.App.modules.Admission
                     IsNew = false
                 };
 
-                string sName = student.FirstName;
-
                 StudentHistory sh = new StudentHistory
                 {
                     SID = student.Sid,
-                    StudentName = sName,
+                    StudentName = student.FirstName,
                     AcademicYear = student.AcademicYear,
                     Standard = student.AdmissionGrade,
                     Status = "Active",
@@ -366,11 +354,6 @@ namespace Application.Api.App.modules.Admission
                 studentIds.Release();
             }
 
-            StudentDetails sd = new StudentDetails()
-            {
-                StudentId = student.Sid,
-                StudentName = student.FirstName
-            };
             HttpClient client = new HttpClient
             {
                 BaseAddress = new Uri("http://chatapi.school.example/")
@@ -475,9 +458,7 @@ namespace Application.Api.App.modules.Admission
                 TotalAmount = totamount
             };
 
-            IHttpActionResult res = Ok(obj);
-
-            return res;
+            return Ok(obj);
         }
 
         public IHttpActionResult GetStudentenquiry(string id)
@@ -590,7 +571,7 @@ namespace Application.Api.App.modules.Admission
         {
             try
             {
-                tbl_TC stu = db.tbl_TC.Add(student);
+                db.tbl_TC.Add(student);
                 db.SaveChanges();
 
                 StudentRegistration st = db.StudentRegistrations.Where(c => c.Sid == student.Enroll_No).FirstOrDefault();
@@ -624,9 +605,7 @@ namespace Application.Api.App.modules.Admission
                 throw e;
             }
 
-            IHttpActionResult result = Ok(student);
-
-            return result;
+            return Ok(student);
         }
         [HttpGet]
         public IHttpActionResult GetStudentdeta(string id)
@@ -712,9 +691,6 @@ namespace Application.Api.App.modules.Admission
                 vecode = b + sonAddOne.ToString("D4");
             }
 
-            string [] ImageId;
-            ImageId = id.Split(',');
-            int imageCount = 0;
             byte[] imageData = null;
             string firstPath1 = "";
             firstPath1 = System.Web.Hosting.HostingEnvironment.MapPath("~/locker/");
