@@ -289,13 +289,10 @@ namespace Application.Api.App.modules.Admission
                     newStr = "SID0000";
                 }
                 else { 
-                string son = studentid.ToString();
-                string sonDigits = new string(son.ToArray().Where(c => Char.IsDigit(c)).ToArray());
-                string sonLetter = new string(son.ToArray().Where(c => Char.IsLetter(c)).ToArray());
-                int a = Convert.ToInt32(sonDigits);
-                string b = sonLetter;
-                int sonAddOne = ++a;
-                newStr = b + sonAddOne.ToString("D4");
+                string digits = new string(studentid.Where(c => Char.IsDigit(c)).ToArray());
+                string letters = new string(studentid.Where(c => Char.IsLetter(c)).ToArray());
+                int nextNumber = Convert.ToInt32(digits) + 1;
+                newStr = letters + nextNumber.ToString("D4");
 
                 }
                 student.Sid = newStr;
@@ -674,21 +671,18 @@ namespace Application.Api.App.modules.Admission
         [Route("api/StudentRegistrations/postStudentImageDetailss/{id}")]
         public string postStudentImageDetailss([FromUri(Name = "id")] string id)
         {
-            string vecode;
-            string vendoridcode = db.StudentImages.OrderByDescending(c => c.Sid.Length).ThenByDescending(c => c.Sid).Select(c => c.Sid).FirstOrDefault();
-            if (vendoridcode == null)
+            string newSid;
+            string lastSid = db.StudentImages.OrderByDescending(c => c.Sid.Length).ThenByDescending(c => c.Sid).Select(c => c.Sid).FirstOrDefault();
+            if (lastSid == null)
             {
-                vecode = "SID0000";
+                newSid = "SID0000";
             }
             else
             {
-                string son = vendoridcode.ToString();
-                string sonDigits = new string(son.ToArray().Where(c => Char.IsDigit(c)).ToArray());
-                string sonLetter = new string(son.ToArray().Where(c => Char.IsLetter(c)).ToArray());
-                int a = Convert.ToInt32(sonDigits);
-                string b = sonLetter;
-                int sonAddOne = ++a;
-                vecode = b + sonAddOne.ToString("D4");
+                string digits = new string(lastSid.Where(c => Char.IsDigit(c)).ToArray());
+                string letters = new string(lastSid.Where(c => Char.IsLetter(c)).ToArray());
+                int nextNumber = Convert.ToInt32(digits) + 1;
+                newSid = letters + nextNumber.ToString("D4");
             }
 
             byte[] imageData = null;
@@ -706,7 +700,7 @@ namespace Application.Api.App.modules.Admission
             {
                 StudentImage sfd = new StudentImage
                 {
-                    Sid = vecode,
+                    Sid = newSid,
                     ImageString = imageData,
                 };
 
@@ -724,8 +718,7 @@ namespace Application.Api.App.modules.Admission
               
 
             }
-           var res = vecode;
-            return res;
+            return newSid;
         }
 
        
