@@ -260,18 +260,11 @@ namespace Application.Api.App.shared.Biometrics
         {
             string GrossHrs = string.Empty;
 
-            int HH = 0; int MM = 0;
-            var CHH = DateTime.Now.TimeOfDay.Hours;
-            var CMM = DateTime.Now.TimeOfDay.Minutes;
-            HH = CHH;
-            MM = CMM;
-            string part1 = firstIn;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = firstIn.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
 
-            string part2 = lastOut;
-            string[] Lastpart = part2.Split(':');
+            string[] Lastpart = lastOut.Split(':');
             int Part2HH = Convert.ToInt32(Lastpart[0]);
             int Part2MM = Convert.ToInt32(Lastpart[1]);
 
@@ -378,19 +371,11 @@ namespace Application.Api.App.shared.Biometrics
         {
             string BreakHrs = string.Empty;
 
-            int HH = 0; int MM = 0;
-            var CHH = DateTime.Now.TimeOfDay.Hours;
-            var CMM = DateTime.Now.TimeOfDay.Minutes;
-            HH = CHH;
-            MM = CMM;
-
-            string part1 = breakOut;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = breakOut.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
 
-            string part2 = breakIn;
-            string[] Lastpart = part2.Split(':');
+            string[] Lastpart = breakIn.Split(':');
             int Part2HH = Convert.ToInt32(Lastpart[0]);
             int Part2MM = Convert.ToInt32(Lastpart[1]);
 
@@ -405,8 +390,7 @@ namespace Application.Api.App.shared.Biometrics
         private string GetExtraTime(string totalBreak)
         {
             string extraBreak = string.Empty;
-            string part1 = totalBreak;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = totalBreak.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
             int Part1SS = Convert.ToInt32(firstpart[2]);
