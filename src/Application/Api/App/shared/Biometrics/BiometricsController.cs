@@ -60,7 +60,7 @@ namespace Application.Api.App.shared.Biometrics
         public IHttpActionResult PostPunchData(PunchDetails punch)
         {
 
-            var verdate = Convert.ToDateTime(punch.VerificationDate);
+            var verdate = punch.VerificationDate;
             var dbuserdetails = db.Biometrics.Where(c => c.UserID == punch.UserID).ToList();
             foreach (var item in dbuserdetails)
             {
