@@ -170,7 +170,7 @@ namespace Application.Api.App.shared.Biometrics
                             EmpName = item.UserName,
                             PunchDate = DateTime.Today,
                             FirstIn = DateTime.Now.ToString("HH:mm"),
-                            EarlyIn = GetSeconfEarlyIn(),//11 -late 11-11  11-late
+                            EarlyIn = GetSecondEarlyIn(),//11 -late 11-11  11-late
                             LateIn = GetSecondLateIn(),
                         };
                         db.AttendanceMsts.Add(att);
@@ -353,18 +353,18 @@ namespace Application.Api.App.shared.Biometrics
             }
             return lateIn;
         }
-        private string GetActualValue(int tinhr)
+        private string GetActualValue(int number)
         {
-            string lateIn = "00";
-            if (tinhr < 10)
+            string value = "00";
+            if (number < 10)
             {
-                lateIn = "0" + tinhr.ToString();
+                value = "0" + number.ToString();
             }
             else
             {
-                lateIn = Convert.ToString(tinhr);
+                value = Convert.ToString(number);
             }
-            return lateIn;
+            return value;
         }
 
         private string GetTotalBreakHrs(string breakOut, string breakIn)
@@ -425,7 +425,7 @@ namespace Application.Api.App.shared.Biometrics
             return toutpmin;
         }
 
-        private string GetSeconfEarlyIn()
+        private string GetSecondEarlyIn()
         {
             string earlyIn = string.Empty;
             int LHH = 0; int LMM = 0;
