@@ -15,16 +15,12 @@ namespace Application.Api.App.modules.Accounts
         [HttpGet]
         private string GetAccountName(string creditToAccountId)
         {
-            var accountCode = creditToAccountId;
-            var acname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountCode).Select(c => c.MinorGroup).FirstOrDefault();
-            return acname;
+            return _db.MinorGroupMasters.Where(c => c.ID.ToString() == creditToAccountId).Select(c => c.MinorGroup).FirstOrDefault();
         }
         [HttpGet]
         private string GetAccountCode(string creditToAccountId)
         {
-            var accountCode = creditToAccountId;
-            var acname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountCode).Select(c => c.MinorGroupCode).FirstOrDefault();
-            return acname;
+            return _db.MinorGroupMasters.Where(c => c.ID.ToString() == creditToAccountId).Select(c => c.MinorGroupCode).FirstOrDefault();
         }
 
         [HttpPost]
