@@ -34,18 +34,17 @@ namespace Application.Api.App.modules.Accounts
                 {
                     for (var i = 0; i < receiptdata1.DebitList.Count; i++)
                     {
-                        var acccode1 = receiptdata1.DebitList[i].DebitByAccountId;
-                        var accnmae1 = receiptdata1.DebitList[i].DebitByAccountId;
-                        var credittoaccountcode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acccode1).Select(c => c.MinorGroupCode).FirstOrDefault();
-                        var creditaccountname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accnmae1).Select(c => c.MinorGroup).FirstOrDefault();
+                        var accountId = receiptdata1.DebitList[i].DebitByAccountId;
+                        var accountCode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroupCode).FirstOrDefault();
+                        var accountName = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroup).FirstOrDefault();
 
                         var receiptvm = new tbl_AllReceiptsAndPayments
                         {
                             VoucherType = receiptdata1.DebitList[i].VoucherType,
                             DebitORCredit = "Debit",
                             TransactionNumber = receiptdata1.DebitList[i].ReceiptNumber,
-                            AccountId = credittoaccountcode,
-                            AccountName = creditaccountname,
+                            AccountId = accountCode,
+                            AccountName = accountName,
                             Amount = receiptdata1.DebitList[i].DebitAmount,
                             TransDate = Convert.ToDateTime(receiptdata1.DebitList[i].ReceiptDate),
                             ChequeNumber = receiptdata1.ChequeNumber,
@@ -61,18 +60,17 @@ namespace Application.Api.App.modules.Accounts
                     
                     for (var i = 0; i < receiptdata1.CreditList.Count; i++)
                     {
-                        var acccode1 = receiptdata1.CreditList[i].CreditToAccountId;
-                        var accnmae1 = receiptdata1.CreditList[i].CreditToAccountId;
-                        var credittoaccountcode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acccode1).Select(c => c.MinorGroupCode).FirstOrDefault();
-                        var creditaccountname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accnmae1).Select(c => c.MinorGroup).FirstOrDefault();
+                        var accountId = receiptdata1.CreditList[i].CreditToAccountId;
+                        var accountCode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroupCode).FirstOrDefault();
+                        var accountName = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroup).FirstOrDefault();
 
                         var receiptvm = new tbl_AllReceiptsAndPayments
                         {
                             VoucherType = receiptdata1.CreditList[i].VoucherType,
                             DebitORCredit = "Credit",
                             TransactionNumber = receiptdata1.CreditList[i].ReceiptNumber,
-                            AccountId = credittoaccountcode,
-                            AccountName = creditaccountname,
+                            AccountId = accountCode,
+                            AccountName = accountName,
                             Amount = receiptdata1.CreditList[i].CreditAmount,
                             TransDate = Convert.ToDateTime(receiptdata1.CreditList[i].ReceiptDate),
                             ChequeNumber = receiptdata1.ChequeNumber,
@@ -107,18 +105,17 @@ namespace Application.Api.App.modules.Accounts
                 {
                     for (var i = 0; i < paymentdata1.PaymentDebitList.Count; i++)
                     {
-                         var acccode1 = paymentdata1.PaymentDebitList[i].DebitByAccountId;
-                                var acname1 = paymentdata1.PaymentDebitList[i].DebitByAccountId;
-                        var credittoaccountcode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acccode1).Select(c => c.MinorGroupCode).FirstOrDefault();
-                                var creditaccountname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acname1).Select(c => c.MinorGroup).FirstOrDefault();
+                        var accountId = paymentdata1.PaymentDebitList[i].DebitByAccountId;
+                        var accountCode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroupCode).FirstOrDefault();
+                        var accountName = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroup).FirstOrDefault();
 
                         var paymentvm = new tbl_AllReceiptsAndPayments
                         {
                             VoucherType = paymentdata1.PaymentDebitList[i].VoucherType,
                             DebitORCredit = "Debit",
                             TransactionNumber = paymentdata1.PaymentDebitList[i].PaymentNumber,
-                             AccountId = credittoaccountcode,
-                            AccountName = creditaccountname,
+                            AccountId = accountCode,
+                            AccountName = accountName,
                             Amount = paymentdata1.PaymentDebitList[i].DebitAmount,
                             TransDate = Convert.ToDateTime(paymentdata1.PaymentDebitList[i].PaymentDate),
                             ChequeNumber = paymentdata1.ChequeNumber,
@@ -134,18 +131,17 @@ namespace Application.Api.App.modules.Accounts
                   
                     for (var i = 0; i < paymentdata1.PaymentCreditList.Count; i++)
                     {
-                                var acccode1 = paymentdata1.PaymentCreditList[i].CreditToAccountId;
-                        var acname1 = paymentdata1.PaymentCreditList[i].CreditToAccountId;
-                                var credittoaccountcode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acccode1).Select(c => c.MinorGroupCode).FirstOrDefault();
-                                var creditaccountname = _db.MinorGroupMasters.Where(c => c.ID.ToString() == acname1).Select(c => c.MinorGroup).FirstOrDefault();
+                        var accountId = paymentdata1.PaymentCreditList[i].CreditToAccountId;
+                        var accountCode = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroupCode).FirstOrDefault();
+                        var accountName = _db.MinorGroupMasters.Where(c => c.ID.ToString() == accountId).Select(c => c.MinorGroup).FirstOrDefault();
 
                         var paymentvm = new tbl_AllReceiptsAndPayments
                         {
                             VoucherType = paymentdata1.PaymentCreditList[i].VoucherType,
                             DebitORCredit = "Credit",
                             TransactionNumber = paymentdata1.PaymentCreditList[i].PaymentNumber,
-                             AccountId = credittoaccountcode,
-                            AccountName = creditaccountname,
+                            AccountId = accountCode,
+                            AccountName = accountName,
                             Amount = paymentdata1.PaymentCreditList[i].CreditAmount,
                             TransDate = Convert.ToDateTime(paymentdata1.PaymentCreditList[i].PaymentDate),
                             ChequeNumber = paymentdata1.ChequeNumber,
