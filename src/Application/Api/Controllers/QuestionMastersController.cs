@@ -41,8 +41,8 @@ namespace Application.Api.Controllers
 
         public IHttpActionResult GetQuestions(int id)
         {
-            var isque = db.QuestionMasters.Where(c => c.Chapter == id).ToList();
-            List<TestQuestionViewModel> final = isque.Select(q => new TestQuestionViewModel
+            var questions = db.QuestionMasters.Where(c => c.Chapter == id).ToList();
+            List<TestQuestionViewModel> final = questions.Select(q => new TestQuestionViewModel
             {
                 Id = q.Id,
                 Question = (from d in db.QuestionMasters where d.Chapter == id && d.Id == q.Id select d.Question).FirstOrDefault(),
@@ -75,15 +75,14 @@ namespace Application.Api.Controllers
         [ResponseType(typeof(QuestionMaster))]
         public async Task<IHttpActionResult> GetQuestionMaster(int id)
         {
-            var List = db.QuestionMasters.Where(c => c.Chapter == id).ToList();
-            return Ok(List);
+            var questions = db.QuestionMasters.Where(c => c.Chapter == id).ToList();
+            return Ok(questions);
         }
 
         // PUT: api/QuestionMasters
         [ResponseType(typeof(void))]
         public async Task<IHttpActionResult> PutQuestionMaster(QuestionMaster questionMaster)
         {
-            int id = questionMaster.Id;
             questionMaster.IsEnabled = true;
             db.Entry(questionMaster).State = EntityState.Modified;
 
