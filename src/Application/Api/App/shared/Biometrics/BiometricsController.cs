@@ -60,7 +60,7 @@ namespace Application.Api.App.shared.Biometrics
         public IHttpActionResult PostPunchData(PunchDetails punch)
         {
 
-            var verdate = Convert.ToDateTime(punch.VerificationDate);
+            var verdate = punch.VerificationDate;
             var dbuserdetails = db.Biometrics.Where(c => c.UserID == punch.UserID).ToList();
             foreach (var item in dbuserdetails)
             {
@@ -170,7 +170,7 @@ namespace Application.Api.App.shared.Biometrics
                             EmpName = item.UserName,
                             PunchDate = DateTime.Today,
                             FirstIn = DateTime.Now.ToString("HH:mm"),
-                            EarlyIn = GetSeconfEarlyIn(),//11 -late 11-11  11-late
+                            EarlyIn = GetSecondEarlyIn(),//11 -late 11-11  11-late
                             LateIn = GetSecondLateIn(),
                         };
                         db.AttendanceMsts.Add(att);
@@ -260,18 +260,11 @@ namespace Application.Api.App.shared.Biometrics
         {
             string GrossHrs = string.Empty;
 
-            int HH = 0; int MM = 0;
-            var CHH = DateTime.Now.TimeOfDay.Hours;
-            var CMM = DateTime.Now.TimeOfDay.Minutes;
-            HH = CHH;
-            MM = CMM;
-            string part1 = firstIn;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = firstIn.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
 
-            string part2 = lastOut;
-            string[] Lastpart = part2.Split(':');
+            string[] Lastpart = lastOut.Split(':');
             int Part2HH = Convert.ToInt32(Lastpart[0]);
             int Part2MM = Convert.ToInt32(Lastpart[1]);
 
@@ -360,37 +353,29 @@ namespace Application.Api.App.shared.Biometrics
             }
             return lateIn;
         }
-        private string GetActualValue(int tinhr)
+        private string GetActualValue(int number)
         {
-            string lateIn = "00";
-            if (tinhr < 10)
+            string value = "00";
+            if (number < 10)
             {
-                lateIn = "0" + tinhr.ToString();
+                value = "0" + number.ToString();
             }
             else
             {
-                lateIn = Convert.ToString(tinhr);
+                value = Convert.ToString(number);
             }
-            return lateIn;
+            return value;
         }
 
         private string GetTotalBreakHrs(string breakOut, string breakIn)
         {
             string BreakHrs = string.Empty;
 
-            int HH = 0; int MM = 0;
-            var CHH = DateTime.Now.TimeOfDay.Hours;
-            var CMM = DateTime.Now.TimeOfDay.Minutes;
-            HH = CHH;
-            MM = CMM;
-
-            string part1 = breakOut;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = breakOut.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
 
-            string part2 = breakIn;
-            string[] Lastpart = part2.Split(':');
+            string[] Lastpart = breakIn.Split(':');
             int Part2HH = Convert.ToInt32(Lastpart[0]);
             int Part2MM = Convert.ToInt32(Lastpart[1]);
 
@@ -405,8 +390,7 @@ namespace Application.Api.App.shared.Biometrics
         private string GetExtraTime(string totalBreak)
         {
             string extraBreak = string.Empty;
-            string part1 = totalBreak;
-            string[] firstpart = part1.Split(':');
+            string[] firstpart = totalBreak.Split(':');
             int Part1HH = Convert.ToInt32(firstpart[0]);
             int Part1MM = Convert.ToInt32(firstpart[1]);
             int Part1SS = Convert.ToInt32(firstpart[2]);
@@ -441,7 +425,7 @@ namespace Application.Api.App.shared.Biometrics
             return toutpmin;
         }
 
-        private string GetSeconfEarlyIn()
+        private string GetSecondEarlyIn()
         {
             string earlyIn = string.Empty;
             int LHH = 0; int LMM = 0;
