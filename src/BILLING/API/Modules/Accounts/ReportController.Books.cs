@@ -25,10 +25,8 @@ namespace BILLING.API.Modules.Accounts {
                 // row for the account is loaded and each date is parsed in memory. One unparseable
                 // date throws and fails the whole request.
                 List<ReceiptDebitDetail> bankbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == "1001-1-002").ToList();
-                decimal? abb = 0;
-                decimal? obbanktotalrec = abb;
+                decimal? obbanktotalrec = 0;
                 foreach (var item in bankbookreceiptt) {
-                    CashbookReceipt cbr = new CashbookReceipt();
 
                     DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     // The comparison is strict, so entries dated on the cut-off day itself are
@@ -44,24 +42,12 @@ namespace BILLING.API.Modules.Accounts {
 
                 #region BankRecPay
                 List<PaymentCreditDetail> bankbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == "1001-1-002").ToList();
-                abb = 0;
-                decimal? obbanktotalpay = abb;
-                decimal? cddd;
-                decimal? caaa;
+                decimal? obbanktotalpay = 0;
                 foreach (var item in bankbookpayment) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
-                        caaa = obbanktotalpay;
-                        cddd = item.CreditAmount ?? 0;
-                        decimal? calculatedVal;
                         // As in the receipt sum, a row without an amount adds nothing.
-                        if (caaa.HasValue && cddd.HasValue) {
-                            calculatedVal = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
-                        } else {
-                            calculatedVal = default(decimal?);
-                        }
-                        obbanktotalpay = calculatedVal;
+                        obbanktotalpay = obbanktotalpay + (item.CreditAmount ?? 0);
                     }
                 #endregion
 
@@ -73,25 +59,13 @@ namespace BILLING.API.Modules.Accounts {
                 string subheadid = db.SubHeadMasters.Where(c => c.SubHeadCode == "1001-1-002").Select(c => c.ID).FirstOrDefault().ToString();
                 List<ContraEntryCreditDetail> contrapayment = db.ContraEntryCreditDetails.Where(c => c.CreditToAccountId == subheadid).ToList();
 
-                abb = 0;
-                decimal? obbanktotalcon = abb;
-                decimal? aaa;
-                decimal? bbb;
+                decimal? obbanktotalcon = 0;
                 foreach (var item in contrapayment) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime? contradate = item.ContraEntryDate;
                     // A null ContraEntryDate compares as false against fdate, so undated contra
                     // rows are never counted.
                     if (contradate < fdate) {
-                        aaa = obbanktotalcon;
-                        bbb = item.CreditAmount ?? 0;
-                        decimal? calculatedVal;
-                        if (aaa.HasValue && bbb.HasValue) {
-                            calculatedVal = aaa.GetValueOrDefault() + bbb.GetValueOrDefault();
-                        } else {
-                            calculatedVal = default(decimal?);
-                        }
-                        obbanktotalcon = calculatedVal;
+                        obbanktotalcon = obbanktotalcon + (item.CreditAmount ?? 0);
                     }
 
 
@@ -103,16 +77,13 @@ namespace BILLING.API.Modules.Accounts {
                 #region BankContrapayment
                 List<ContraEntryDebitDetail> contrarec = db.ContraEntryDebitDetails.Where(c => c.DebitByAccountId == subheadid).ToList();
 
-                abb = 0;
-                decimal? obbanktotalconrec = abb;
+                decimal? obbanktotalconrec = 0;
 
                 foreach (var item in contrarec) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime? contradate = item.ContraEntryDate;
                     if (contradate < fdate) {
                         // A row without an amount adds nothing, the same as the receipt sum.
-                        decimal? calculatedValcon = obbanktotalconrec + (item.DebitAmount ?? 0);
-                        obbanktotalconrec = calculatedValcon;
+                        obbanktotalconrec = obbanktotalconrec + (item.DebitAmount ?? 0);
                     }
 
 
@@ -148,12 +119,8 @@ namespace BILLING.API.Modules.Accounts {
                 // The cash book uses the fixed account code, and payment debits count toward it as
                 // well as receipts.
                 List<ReceiptDebitDetail> cashbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == "1001-A-001").ToList();
-                decimal aaa = 0;
-                decimal? obcashtotalrec = aaa;
-                decimal? cddd;
-                decimal? caaa;
+                decimal? obcashtotalrec = 0;
                 foreach (var item in cashbookreceiptt) {
-                    CashbookReceipt cbr = new CashbookReceipt();
 
                     DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (Receiptdate < fdate) {
@@ -164,21 +131,11 @@ namespace BILLING.API.Modules.Accounts {
 
                 #region CashRecPay
                 List<PaymentCreditDetail> cashbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == "1001-A-001").ToList();
-                aaa = 0;
-                decimal? obcashtotalpay = aaa;
+                decimal? obcashtotalpay = 0;
                 foreach (var item in cashbookpayment) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
-                        cddd = obcashtotalpay;
-                        caaa = item.CreditAmount ?? 0;
-                        decimal? calculatedValas;
-                        if (cddd.HasValue && caaa.HasValue) {
-                            calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
-                        } else {
-                            calculatedValas = default(decimal?);
-                        }
-                        obcashtotalpay = calculatedValas;
+                        obcashtotalpay = obcashtotalpay + (item.CreditAmount ?? 0);
                     }
 
 
@@ -191,21 +148,11 @@ namespace BILLING.API.Modules.Accounts {
                 // Payment debit rows to the cash account are added back, because they bring money
                 // into cash.
                 List<PaymentDebitDetail> cashbookpaymentdeb = db.PaymentDebitDetails.Where(c => c.DebitByAccountId == "1001-A-001").ToList();
-                aaa = 0;
-                decimal? obcashtotalpaydeb = aaa;
+                decimal? obcashtotalpaydeb = 0;
                 foreach (var item in cashbookpaymentdeb) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
-                        cddd = obcashtotalpaydeb;
-                        caaa = item.DebitAmount ?? 0;
-                        decimal? calculatedValasp;
-                        if (cddd.HasValue && caaa.HasValue) {
-                            calculatedValasp = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
-                        } else {
-                            calculatedValasp = default(decimal?);
-                        }
-                        obcashtotalpaydeb = calculatedValasp;
+                        obcashtotalpaydeb = obcashtotalpaydeb + (item.DebitAmount ?? 0);
                     }
 
 
@@ -245,46 +192,24 @@ namespace BILLING.API.Modules.Accounts {
                 var ob = db.SubHeadMasters.Where(c => c.ID == subcode).Select(c => c.OpeningBalance).FirstOrDefault();
 
                 List<ReceiptDebitDetail> cashbookreceiptt = db.ReceiptDebitDetails.Where(c => c.DebitByAccountId == subheadcode).ToList();
-                decimal aaa = 0;
-                decimal? obcashtotalrec = aaa;
-                decimal? cddd;
-                decimal? caaa;
+                decimal? obcashtotalrec = 0;
                 foreach (var item in cashbookreceiptt) {
-                    CashbookReceipt cbr = new CashbookReceipt();
 
                     DateTime Receiptdate = DateTime.Parse(item.ReceiptDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     // Strictly earlier than the cut-off date, the same as the book reports.
                     if (Receiptdate < fdate) {
-                        caaa = obcashtotalrec;
-                        cddd = item.DebitAmount ?? 0;
-                        decimal? calculatedValass;
-                        if (caaa.HasValue && cddd.HasValue) {
-                            calculatedValass = caaa.GetValueOrDefault() + cddd.GetValueOrDefault();
-                        } else {
-                            calculatedValass = default(decimal?);
-                        }
-                        obcashtotalrec = calculatedValass;
+                        obcashtotalrec = obcashtotalrec + (item.DebitAmount ?? 0);
                     }
 
                 }
 
                 #region CashRecPay
                 List<PaymentCreditDetail> cashbookpayment = db.PaymentCreditDetails.Where(c => c.CreditToAccountId == subheadcode).ToList();
-                aaa = 0;
-                decimal? obcashtotalpay = aaa;
+                decimal? obcashtotalpay = 0;
                 foreach (var item in cashbookpayment) {
-                    CashbookPayment cbr = new CashbookPayment();
                     DateTime paymentdate = DateTime.Parse(item.PaymentDate, System.Globalization.CultureInfo.CreateSpecificCulture("en-IN"));
                     if (paymentdate < fdate) {
-                        cddd = obcashtotalpay;
-                        caaa = item.CreditAmount ?? 0;
-                        decimal? calculatedValas;
-                        if (cddd.HasValue && caaa.HasValue) {
-                            calculatedValas = cddd.GetValueOrDefault() + caaa.GetValueOrDefault();
-                        } else {
-                            calculatedValas = default(decimal?);
-                        }
-                        obcashtotalpay = calculatedValas;
+                        obcashtotalpay = obcashtotalpay + (item.CreditAmount ?? 0);
                     }
 
 

@@ -19,14 +19,6 @@ namespace BILLING.API.Modules.Accounts.Models
         public int branchId { get; set; }
     }
 
-    public class CashbookReceipt
-    {
-    }
-
-    public class CashbookPayment
-    {
-    }
-
     public class reconcilreceipt
     {
         public string BankId { get; set; }
